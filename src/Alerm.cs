@@ -1,6 +1,5 @@
 using UnityEngine;
 using UnityEngine.Playables;
-using UnityEngine.AI;
 using UnityEngine.UI;
 using DG.Tweening;
 public class Alerm : MonoBehaviour
@@ -206,7 +205,7 @@ public class Alerm : MonoBehaviour
                 });
             }
 
-            reactionRaycaster.RaycastForward(playerCamera.transform, 5, LayerMask.NameToLayer("Reaction"), (hit, isHit) =>
+            reactionRaycaster.RaycastForward(playerCamera.transform, 5, LayerMask.GetMask("Reaction"), (hit, isHit) =>
             {
                 if (hit.collider.gameObject != null)
                 {

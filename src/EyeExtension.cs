@@ -1,6 +1,8 @@
 using System.Collections.Generic;
 using UnityEngine;
 
+namespace MirrorLight;
+
 public class EyeExtension : MonoBehaviour
 {
     [SerializeField] private Transform targetPlayerHead;

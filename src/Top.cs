@@ -4,6 +4,7 @@ using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Playables;
 using DG.Tweening;
+using MirrorLight;
 
 /// <summary>
 /// トップシーン

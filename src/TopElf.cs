@@ -1,6 +1,5 @@
 using System.Collections;
 using UnityEngine;
-using TCVR;
 using UnityEngine.UI;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;

@@ -29,6 +29,7 @@ public class UserCofingLauncher : MonoBehaviour
 
     void OnCloseUserConfig()
     {
+        PlayerPrefs.SetInt(GlobalConfig.Keys.INITIALIZED, 1);
         ScreenFadeManager.Instance.FadeOut(0.5f, Color.white, () =>
         {
             if(GlobalConfig.Config.GetConfigByThumbCon() == GlobalConfig.Config.ThumbCon.Move

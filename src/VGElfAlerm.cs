@@ -3,7 +3,6 @@ using UnityEngine;
 using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
-using VRStandardAssets.Utils;
 
 // Class "VGElfAlerm" インタラクション挙動を操作します。
 public class VGElfAlerm : MonoBehaviour

@@ -1,7 +1,6 @@
 using DG.Tweening;
 using UnityEngine;
 using UnityEngine.SceneManagement;
-using VRStandardAssets.Utils;
 
 /// <summary>
 /// エルフの部屋内挙動の操作。

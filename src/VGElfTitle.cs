@@ -1,12 +1,8 @@
-using Sample.ShowCloset;
 using UnityEngine;
-using VRStandardAssets.Utils;
 using DG.Tweening;
 using UnityEngine.SceneManagement;
 using UnityEngine.Playables;
-using VRStandardAssets.Menu;
 using UnityEngine.UI;
-using Happy.Messaging;
 
 /// <summary>
 /// エルフルームのタイトル管理用インタラクションスクリプト。
