@@ -17,6 +17,7 @@ namespace Host
             AppBuildSettings.ActiveTitle = gate ? AppBuildSettings.AppTitleList.ElfSwim
                 : (AppBuildSettings.AppTitleList)Enum.Parse(typeof(AppBuildSettings.AppTitleList), app);
             RegisterRooms(app);
+            RegisterAlarmScenes(app);
             if (gate)
             {
                 Engine.RegisterScene("Launch", Licence);

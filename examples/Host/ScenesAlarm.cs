@@ -102,7 +102,8 @@ namespace Host
             On(menu.gameObject, EventTriggerType.PointerExit, d, "ShowMenu", false);
             foreach (string b in buttons)
             {
-                items?.Add(B.Add<CanvasGroup>(Gaze(b, menu.transform, Slot(), d, b)));
+                CanvasGroup item = B.Add<CanvasGroup>(Gaze(b, menu.transform, Slot(), d, b));
+                items?.Add(item);
             }
             return menu;
         }
@@ -165,7 +166,7 @@ namespace Host
             B.Set(figures, "menuCanvasGroup", Menu(figures, null, "ReturnTitle", "PlayVoice"));
             B.Set(figures, "menuCollection", collection);
             B.Set(figures, "environments", Envs());
-            B.Set(figures, "playerStandPosition", Place("PlayerStandPosition", new Vector3(0, 0, 0.3f), 0f));
+            B.Set(figures, "playerStandPosition", Place("PlayerStandPosition", new Vector3(0.5f, 0, 0.2f), 20f));
 
             var contents = new List<Figures.SceneContent>();
             foreach (AppTitle t in Titles(elf))
@@ -217,9 +218,7 @@ namespace Host
             {
                 Vector3 at = target.position + offset;
                 Transform p = Place("LookPoint" + points.childCount, at, Quaternion.LookRotation(-offset).eulerAngles.y, 0f, points);
-                BoxCollider box = Box(p.gameObject, at);
-                box.center = Vector3.up * 0.3f;
-                box.size = Vector3.one * 0.3f;
+                Box(p.gameObject, at).size = Vector3.one * 0.4f;
                 B.Button(p.gameObject, d, handler, p);
             }
             return points;
@@ -274,7 +273,7 @@ namespace Host
             B.Set(figures, "cameraRig", rig.Player);
             B.Set(figures, "playerCamera", rig.Camera);
             B.Set(figures, "menuCanvasGroup", Menu(figures, null, "ReturnTitle", "PlayVoice"));
-            B.Set(figures, "playerStandPosition", Place("PlayerStandPosition", new Vector3(0, 0, 0.3f), 0f));
+            B.Set(figures, "playerStandPosition", Place("PlayerStandPosition", new Vector3(0.5f, 0, 0.2f), 20f));
             Figures.Figure figure = Figure("ElfSwimFigure", 0, figures, "SetPlayerPosition");
             figure.figure.SetActive(true);
             B.Set(figures, "voiceSource", figure.voicePlayer);

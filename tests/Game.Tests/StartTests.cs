@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using GlobalConfig;
 using UnityEngine;
+using UnityEngine.Playables;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.XR;
@@ -71,13 +72,15 @@ namespace Game.Tests
             PlayerPrefs.SetInt(Keys.INITIALIZED, 1);
             PlayerPrefs.SetInt(Keys.CONFIG_THUMBCON, 2);
             Start("ElfSwim");
+            Do("wait 0.1");
             Assert.Equal("attention_elf_1", Find("Attentions/Attention1").GetComponent<Image>().sprite.name);
             Assert.True(Find("Attentions/Config").activeSelf);
-            Do("wait 4.2");
-            Assert.True(Alpha("Attentions/Attention1") < 0.5f && Alpha("Attentions/Attention2") == 0f);
-            Do("wait 1.2");
+            Do("wait 2");
+            Assert.True(Alpha("Attentions/Attention1") == 1f && Alpha("Attentions/Attention2") == 0f);
+            Do("wait 4");
             Assert.True(Alpha("Attentions/Attention1") == 0f && Alpha("Attentions/Attention2") == 1f);
-            Do("wait 5");
+            Assert.False(Find("Attentions/Start").activeSelf);
+            Do("wait 5.5");
             Assert.Equal(1f, Alpha("Attentions/Attention3"));
             Assert.True(Find("Attentions/Start").activeSelf);
             Do("click Attentions/Start", "wait 1");
@@ -91,10 +94,10 @@ namespace Game.Tests
         {
             PlayerPrefs.SetInt(Flag, 1);
             Start("SagiriCasual");
+            Do("wait 0.1", "click Attentions/Skip");
             Assert.False(Find("Attentions/Config").activeSelf);
-            Do("click Attentions/Skip");
             Assert.Equal(1f, Find("Attentions").GetComponent<CanvasGroup>().alpha);
-            Do("wait 13.5");
+            Do("wait 14.5");
             Assert.True(Printed("[scene] load InitialConfig (additive)"));
             Assert.False(Find("Attentions/Start").activeSelf);
             Assert.NotNull(Find("UserConfig(Clone)"));
@@ -102,12 +105,12 @@ namespace Game.Tests
             PlayerPrefs.SetInt(Keys.INITIALIZED, 1);
             Start("SagiriCasual");
             Do("wait 0.5", "click Attentions/Config");
-            Assert.False(Find("Attentions").GetComponent<Canvas>().enabled);
             float alpha = Find("Attentions").GetComponent<CanvasGroup>().alpha;
-            Do("wait 1", "click " + Panel + "General/Close", "wait 1");
-            Assert.Equal(alpha, Find("Attentions").GetComponent<CanvasGroup>().alpha);
-            Assert.True(Find("Attentions").GetComponent<Canvas>().enabled);
             Do("wait 1");
+            Assert.False(Find("Attentions").GetComponent<Canvas>().enabled);
+            Assert.Equal(alpha, Find("Attentions").GetComponent<CanvasGroup>().alpha);
+            Do("click " + Panel + "General/Close", "wait 1");
+            Assert.True(Find("Attentions").GetComponent<Canvas>().enabled);
             Assert.True(Find("Attentions").GetComponent<CanvasGroup>().alpha > alpha);
         }
 
@@ -117,14 +120,14 @@ namespace Game.Tests
             PlayerPrefs.SetInt(Keys.CONFIG_VRMODE, 1);
             PlayerPrefs.SetInt(Keys.CONFIG_GRAPHICS, 2);
             Start("SagiriCasual", "UserConfig");
-            System.IO.File.WriteAllLines("/tmp/scratch/j3.txt", Engine.Output);
+            Do("wait 0.5");
             Assert.True(Printed("[scene] load BGPreset (additive)"));
             Assert.True(Find(Panel + "VRModeMenu/Options/Mono").GetComponent<Toggle>().isOn);
             Assert.False(Find(Panel + "VRModeMenu/Options/Both").GetComponent<Toggle>().isOn);
             Assert.Equal("Mono", TextOf(Panel + "General/VRMode/Label"));
             Assert.Equal("High", TextOf(Panel + "General/Graphics/Label"));
             Assert.True(Find(Panel + "ThumbConMenu/Options/Move/Inactive").activeSelf);
-            Do("wait 0.5", "click " + Panel + "General/Graphics", "wait 0.6");
+            Do("click " + Panel + "General/Graphics", "wait 0.6");
             Assert.Equal(1f, Find(Panel + "GraphicsMenu").GetComponent<CanvasGroup>().alpha);
             Do("click " + Panel + "GraphicsMenu/Options/Mid", "click " + Panel + "GraphicsMenu/Save", "wait 0.6");
             Assert.Equal(new[] { 1, 0, 1 }, new[] { PlayerPrefs.GetInt(Keys.CONFIG_VRMODE), PlayerPrefs.GetInt(Keys.CONFIG_THUMBCON), PlayerPrefs.GetInt(Keys.CONFIG_GRAPHICS) });
@@ -152,10 +155,11 @@ namespace Game.Tests
             Assert.Equal("確認", TextOf(Alert + "Title"));
             Do("click " + Alert + "Selectable/Positive", "wait 0.5");
             Assert.True(Printed("[url] open https://www.vrfigure.example/lab/thumbcon.php"));
-            Do("click " + Panel + "ThumbConMenu/Options/Move/Inactive");
+            Do("click " + Panel + "General/ThumbCon", "wait 0.6", "click " + Panel + "ThumbConMenu/Options/Move/Inactive");
             Assert.StartsWith("お使いの端末では『さむコンMOVE』で", TextOf(Alert + "Notice"));
             Do("click " + Alert + "Selectable/Positive", "wait 0.5");
             Assert.True(Printed("[url] open https://vendor.example/"));
+            Do("click " + Panel + "ThumbConMenu/Back", "wait 0.6");
             Do("click " + Panel + "General/VGSite", "click " + Alert + "Selectable/Positive", "wait 0.5");
             Assert.True(Printed("[url] open http://lp.vrgate.example/campaign/vr-title/"));
             Assert.False(Find(Panel + "VGInfo").activeSelf);
@@ -242,9 +246,8 @@ namespace Game.Tests
             Assert.Equal(0, PlayerPrefs.GetInt(Keys.CONFIG_THUMBCON));
 
             Calibration.calibrated = false;
-            PlayerPrefs.SetInt(Keys.CONFIG_THUMBCON, 0);
+            PlayerPrefs.SetInt(Keys.CONFIG_THUMBCON, 2);
             Start("ElfSwim", "UserConfig");
-            Find(Panel + "ThumbConMenu/Options/Move").GetComponent<ExToggle>().enabled = true;
             SaveThumbCon("Move");
             Do("click " + Alert + "Selectable/Positive", "wait 1");
             Assert.Equal(new[] { "Tutorial", "Calibration", "Top (Elf)" }, new[] { SetupGoggle.nextScene, TCVRTutorial.nextScene, Calibration.nextScene });
@@ -291,7 +294,7 @@ namespace Game.Tests
         }
 
         [Fact]
-        public void J17_LicenceRefusedQuits()
+        public void Licence_RefusalReportsFalse400AndQuits()
         {
             Host.Scenes.Register("VirtualGate");
             Engine.Start("Launch");
@@ -303,6 +306,23 @@ namespace Game.Tests
             Assert.True(Printed("[quit]"));
             Assert.False(Printed("[scene] load Title (Elf)"));
             Assert.Equal(AppBuildSettings.AppTitleList.ElfSwim, AppBuildSettings.ActiveTitle);
+        }
+
+        [Fact]
+        public void J17_TitleWakesPlaysTimelineAndLeaves()
+        {
+            Start("VirtualGate", "Title (Elf)");
+            Assert.Equal("Title (Elf)", Scene);
+            Assert.False(VRBaseRaycaster.Instance.raycastEnabled);
+            Do("wait 12");
+            Assert.True(VRBaseRaycaster.Instance.raycastEnabled);
+            Assert.Equal(PlayState.Playing, Find("ElfTimeline").GetComponent<PlayableDirector>().state);
+            Assert.True(Printed("[sound] play voice_elftimeline"));
+            Do("click QuitIcon");
+            Assert.True(Printed("[quit]"));
+            Do("click FiguresIcon", "wait 1.5");
+            Assert.True(Printed("[sound] play se_decision_1"));
+            Assert.Equal("Figures", Scene);
         }
     }
 }

@@ -432,6 +432,8 @@ namespace UnityEngine
             Time.frameCount = 0;
             Input.SetTouches(new Touch[0]);
             Input.EndFrame();
+            SetHeadPose(Vector3.zero, Quaternion.identity);
+            XR.XRSettings.enabled = true;
             PlayerPrefs.Reload();
             Output.Clear();
         }
