@@ -11,12 +11,6 @@ namespace Game.Tests
     {
         const string Alert = "Player/Head/Main Camera/WorldAlert/Contents";
 
-        public AlarmTests()
-        {
-            Engine.SetHeadPose(Vector3.zero, Quaternion.identity);
-            PlayerPrefs.DeleteKey(Keys.CONFIG_THUMBCON);
-        }
-
         static string Scene => SceneManager.GetActiveScene().name;
 
         static int Count(string text) => Engine.Output.Count(line => line.Contains(text));
@@ -27,19 +21,13 @@ namespace Game.Tests
 
         static float Alpha(string path) => Find(path).GetComponent<CanvasGroup>().alpha;
 
-        static void Open(string app, string scene)
-        {
-            Host.Scenes.RegisterAlarmScenes(app);
-            Start(app, scene);
-        }
-
         [Fact]
         public void J13_AlarmPlaysChosenTimelineCountsDownThenWakes()
         {
             Config.alermSceneIndex = 2;
             Config.alermTimer = 10f;
             Config.TimeZone = Config.TimeZoneList.Evening;
-            Open("SagiriSwim", "Alerm");
+            Start("SagiriSwim", "Alerm");
             Assert.True(Find("Rooms/RoomEvening").activeSelf && !Find("Rooms/RoomMorning").activeSelf);
             Assert.Equal(new Color(1f, 0.7f, 0.5f), Find("ActorLight").GetComponent<Light>().color);
             Assert.False(Find("SagiriSwim").activeSelf || Find("SagiriCasual").activeSelf);
@@ -80,7 +68,7 @@ namespace Game.Tests
         {
             Config.alermSceneIndex = 0;
             Config.alermTimer = 0.1f;
-            Open("SagiriCasual", "Alerm");
+            Start("SagiriCasual", "Alerm");
             Do("click StartTrigger", "wait 9.5");
             Assert.True(Anim("SagiriCasual").GetBool("WAKEUP"));
             Assert.Equal(1, Count("voice_snoozetimeline0"));
@@ -111,7 +99,7 @@ namespace Game.Tests
         {
             Config.alermSceneIndex = 1;
             Config.alermTimer = 60f;
-            Open("SagiriCasual", "Alerm");
+            Start("SagiriCasual", "Alerm");
             Do("gaze StartTrigger", "wait 7", "wait 11");
             Assert.False(Anim("SagiriCasual").GetBool("REACTION"));
             Assert.False(Printed("voice_reactiontimeline"));
@@ -123,7 +111,7 @@ namespace Game.Tests
         [Fact]
         public void Alarm_ElfTextEarlyCloseReplayAndEscape()
         {
-            Open("ElfSwim", "Alerm (Elf)");
+            Start("ElfSwim", "Alerm (Elf)");
             Do("wait 2.1");
             Assert.Equal("エルフのアイコンを注視して開始", Find(Alert + "/Notice").GetComponent<Text>().text);
             Do("click Menu/Replay", "wait 1.6");
@@ -139,7 +127,7 @@ namespace Game.Tests
         {
             Config.alermSceneIndex = 3;
             Config.alermTimer = 5f;
-            Open("VirtualGate", "Alerm");
+            Start("VirtualGate", "Alerm");
             Transform lid = Find("Player/Head/Main Camera/BlinkFade/Top").transform;
             Assert.True(lid.localPosition.y < 700f);
             VRBaseRaycaster.Instance.raycastEnabled = false;
@@ -171,7 +159,7 @@ namespace Game.Tests
         {
             Config.figureIndex = 2;
             Config.TimeZone = Config.TimeZoneList.Night;
-            Open("SagiriCasual", "Figures");
+            Start("SagiriCasual", "Figures");
             const string Figure = "SagiriCasualFigure2";
             Assert.True(Find(Figure).activeSelf && !Find("SagiriCasualFigure0").activeSelf);
             Assert.Equal(new Color(0.5f, 0.6f, 1f), Find(Figure + "/FigureLight").GetComponent<Light>().color);
@@ -199,18 +187,17 @@ namespace Game.Tests
             foreach (int figure in new[] { 0, 1, 2, 3 })
             {
                 Config.figureIndex = figure;
-                Open("SagiriSwim", "Figures");
+                Start("SagiriSwim", "Figures");
                 Assert.Equal(figure % 2 == 0, Find("FigureItemPoster").activeSelf);
                 Assert.True(Find("ItemMorning").activeSelf && !Find("ItemNight").activeSelf);
             }
             PlayerPrefs.SetInt(Keys.CONFIG_THUMBCON, 1);
-            Open("SagiriSwim", "Figures");
+            Start("SagiriSwim", "Figures");
             Assert.False(Find("SagiriSwimFigure3/LookPoints").activeSelf);
             Assert.Equal(At("SagiriSwimFigure3/LookPoints/LookPoint0"), At("Player"));
 
             PlayerPrefs.SetInt(Keys.CONFIG_THUMBCON, 2);
             Host.Scenes.Register("ElfSwim");
-            Host.Scenes.RegisterAlarmScenes("ElfSwim");
             Engine.Start("Figures (Elf)");
             Find("PlayerStandPosition").transform.position = new Vector3(0.5f, 0, 0.2f);
             Engine.Step();
@@ -223,7 +210,7 @@ namespace Game.Tests
         [Fact]
         public void J16_VgFigureVoiceLookPointsMenuAndTitle()
         {
-            Open("VirtualGate", "Figures");
+            Start("VirtualGate", "Figures");
             Assert.Equal(1, Count("[sound] play voice_elfswimfigure"));
             Do("gaze ElfSwimFigure/LookPoints/LookPoint2", "wait 1.6");
             Assert.Equal(At("ElfSwimFigure/LookPoints/LookPoint2"), At("Player"));

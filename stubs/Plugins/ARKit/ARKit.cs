@@ -1,9 +1,9 @@
 // Stand-in for the ARKit plugin's session interface and matrix types (UnityEngine.XR.iOS); the device pose is set by the Host.
 namespace UnityEngine.XR.iOS
 {
-    public enum UnityARPlaneDetection { None = 0, Horizontal = 1 }
+    public enum UnityARPlaneDetection { Horizontal = 1 }
 
-    public enum UnityARAlignment { UnityARAlignmentGravity, UnityARAlignmentGravityAndHeading, UnityARAlignmentCamera }
+    public enum UnityARAlignment { UnityARAlignmentGravity }
 
     public struct ARKitWorldTrackingSessionConfiguration
     {
@@ -43,11 +43,8 @@ namespace UnityEngine.XR.iOS
             pose = new Matrix4x4(new Vector4(x.x, x.y, -x.z, 0), new Vector4(y.x, y.y, -y.z, 0), new Vector4(-z.x, -z.y, z.z, 0), new Vector4(position.x, position.y, -position.z, 1));
         }
 
-        public ARKitWorldTrackingSessionConfiguration configuration { get; private set; }
-
         public void RunWithConfig(ARKitWorldTrackingSessionConfiguration config)
         {
-            configuration = config;
         }
 
         public Matrix4x4 GetCameraPose() => pose;

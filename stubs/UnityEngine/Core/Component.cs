@@ -12,15 +12,7 @@ namespace UnityEngine
 
         public Transform transform => m_GameObject.transform;
 
-        public string tag
-        {
-            get => m_GameObject.tag;
-            set => m_GameObject.tag = value;
-        }
-
         public T GetComponent<T>() => m_GameObject.GetComponent<T>();
-
-        public Component GetComponent(Type type) => m_GameObject.GetComponent(type);
 
         public T GetComponentInChildren<T>(bool includeInactive = false) => m_GameObject.GetComponentInChildren<T>(includeInactive);
 
@@ -64,11 +56,5 @@ namespace UnityEngine
             }
             return Coroutines.Start(this, routine);
         }
-
-        public void StopCoroutine(Coroutine routine) => Coroutines.Stop(this, routine);
-
-        public void StopCoroutine(IEnumerator routine) => Coroutines.Stop(this, routine);
-
-        public void StopAllCoroutines() => Coroutines.Stop(this, null);
     }
 }

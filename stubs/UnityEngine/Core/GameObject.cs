@@ -30,8 +30,6 @@ namespace UnityEngine
 
         public Transform transform => m_Transform;
 
-        public GameObject gameObject => this;
-
         public string tag { get; set; } = "Untagged";
 
         public int layer { get; set; }
@@ -155,18 +153,6 @@ namespace UnityEngine
             foreach (GameObject go in Engine.SceneObjects())
             {
                 if (go.activeInHierarchy && go.tag == tag)
-                {
-                    return go;
-                }
-            }
-            return null;
-        }
-
-        public static GameObject Find(string name)
-        {
-            foreach (GameObject go in Engine.SceneObjects())
-            {
-                if (go.activeInHierarchy && go.m_Name == name)
                 {
                     return go;
                 }

@@ -52,8 +52,6 @@ namespace UnityEngine
 
         public static T Instantiate<T>(T original) where T : Object => Cloner.Instantiate(original, null);
 
-        public static T Instantiate<T>(T original, Transform parent) where T : Object => Cloner.Instantiate(original, parent);
-
         public static void Destroy(Object obj)
         {
             if (!IsNull(obj))

@@ -31,8 +31,6 @@ namespace UnityEngine.SceneManagement
         }
 
         public string name => m_State?.name;
-
-        public GameObject[] GetRootGameObjects() => m_State == null ? new GameObject[0] : Engine.Roots(m_State).ToArray();
     }
 
     public static class SceneManager

@@ -50,15 +50,6 @@ namespace UnityEngine
 
         public int GetSiblingIndex() => m_Parent == null ? Engine.Roots(gameObject.m_Scene).IndexOf(gameObject) : m_Parent.m_Children.IndexOf(this);
 
-        public void SetSiblingIndex(int index)
-        {
-            if (m_Parent != null)
-            {
-                m_Parent.m_Children.Remove(this);
-                m_Parent.m_Children.Insert(System.Math.Clamp(index, 0, m_Parent.m_Children.Count), this);
-            }
-        }
-
         public IEnumerator GetEnumerator() => m_Children.ToArray().GetEnumerator();
 
         public Transform Find(string path)
@@ -186,8 +177,6 @@ namespace UnityEngine
         }
 
         public void Translate(Vector3 translation) => position += TransformDirection(translation);
-
-        public void Rotate(Vector3 eulers) => m_LocalRotation = m_LocalRotation * Quaternion.Euler(eulers);
 
         public void LookAt(Transform target) => LookAt(target.position);
 

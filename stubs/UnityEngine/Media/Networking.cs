@@ -62,7 +62,7 @@ namespace UnityEngine.Networking
             {
                 downloadHandler.data = r.data;
             }
-            return new AsyncOperation { isDone = true, progress = 1f };
+            return new AsyncOperation { isDone = true };
         }
 
         public void Dispose()

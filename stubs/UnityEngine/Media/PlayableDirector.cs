@@ -7,8 +7,6 @@ namespace UnityEngine.Playables
     public class PlayableDirector : Behaviour, IExposedPropertyTable
     {
         [SerializeField] private PlayableAsset m_PlayableAsset;
-        [SerializeField] private List<string> m_ExposedNames = new List<string>();
-        [SerializeField] private List<Object> m_ExposedValues = new List<Object>();
 
         private class Clip
         {
@@ -30,8 +28,6 @@ namespace UnityEngine.Playables
 
         public PlayableGraph playableGraph => new PlayableGraph { director = this };
 
-        public double time => currentTime;
-
         public double duration => m_PlayableAsset != null ? m_PlayableAsset.duration : 0;
 
         public PlayState state => playing ? PlayState.Playing : PlayState.Paused;
@@ -48,27 +44,6 @@ namespace UnityEngine.Playables
         {
             Build();
             playing = true;
-        }
-
-        public void SetReferenceValue(PropertyName id, Object value)
-        {
-            int i = m_ExposedNames.IndexOf(id.ToString());
-            if (i < 0)
-            {
-                m_ExposedNames.Add(id.ToString());
-                m_ExposedValues.Add(value);
-            }
-            else
-            {
-                m_ExposedValues[i] = value;
-            }
-        }
-
-        public Object GetReferenceValue(PropertyName id, out bool idValid)
-        {
-            int i = m_ExposedNames.IndexOf(id.ToString());
-            idValid = i >= 0 && m_ExposedValues[i] != null;
-            return idValid ? m_ExposedValues[i] : null;
         }
 
         private void Build()
@@ -96,7 +71,7 @@ namespace UnityEngine.Playables
         private void Process(float deltaTime)
         {
             List<Clip> graph = clips;
-            FrameData info = new FrameData { deltaTime = deltaTime };
+            FrameData info = new FrameData();
             double t = currentTime, last = lastTime;
             lastTime = t;
             foreach (Clip c in graph.ToArray())

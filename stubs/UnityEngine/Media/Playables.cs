@@ -19,7 +19,6 @@ namespace UnityEngine.Playables
 
     public struct FrameData
     {
-        public float deltaTime { get; internal set; }
     }
 
     public struct Playable

@@ -4,7 +4,7 @@ using UnityEngine.Rendering;
 
 namespace UnityEngine.Rendering
 {
-    public enum ShadowCastingMode { Off, On, TwoSided, ShadowsOnly }
+    public enum ShadowCastingMode { Off, On }
 }
 
 namespace UnityEngine
@@ -55,11 +55,7 @@ namespace UnityEngine
     {
         [SerializeField] private List<string> m_BlendShapeNames = new List<string>();
 
-        public int blendShapeCount => m_BlendShapeNames.Count;
-
         public int GetBlendShapeIndex(string blendShapeName) => m_BlendShapeNames.IndexOf(blendShapeName);
-
-        public string GetBlendShapeName(int shapeIndex) => m_BlendShapeNames[shapeIndex];
 
         // Only the shape's name is kept (the Host names a face's shapes this way).
         public void AddBlendShapeFrame(string shapeName, float frameWeight, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
@@ -190,11 +186,8 @@ namespace UnityEngine
 
     public class ParticleSystem : Component
     {
-        public bool isPlaying { get; private set; }
-
         public void Play()
         {
-            isPlaying = true;
         }
     }
 }

@@ -4,40 +4,16 @@ using UnityEngine.Playables;
 
 namespace UnityEngine
 {
-    public struct PropertyName
-    {
-        internal string id;
-
-        public PropertyName(string name) { id = name ?? ""; }
-
-        public static implicit operator PropertyName(string name) => new PropertyName(name);
-
-        public override string ToString() => id ?? "";
-    }
-
     public interface IExposedPropertyTable
     {
-        void SetReferenceValue(PropertyName id, Object value);
-        Object GetReferenceValue(PropertyName id, out bool idValid);
     }
 
+    // The Host sets the referenced object as defaultValue; a reference resolves to it.
     public struct ExposedReference<T> where T : Object
     {
-        public PropertyName exposedName;
         public Object defaultValue;
 
-        public T Resolve(IExposedPropertyTable resolver)
-        {
-            if (resolver != null)
-            {
-                Object value = resolver.GetReferenceValue(exposedName, out bool valid);
-                if (valid)
-                {
-                    return value as T;
-                }
-            }
-            return defaultValue as T;
-        }
+        public T Resolve(IExposedPropertyTable resolver) => defaultValue as T;
     }
 }
 

@@ -1,7 +1,7 @@
 // Stand-in for Unity's XR settings and head tracking (UnityEngine.XR); the head pose comes from the Host.
 namespace UnityEngine.XR
 {
-    public enum XRNode { LeftEye, RightEye, CenterEye, Head }
+    public enum XRNode { CenterEye, Head }
 
     public static class XRSettings
     {

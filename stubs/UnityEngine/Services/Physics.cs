@@ -22,7 +22,6 @@ namespace UnityEngine
         public Vector3 point { get; internal set; }
         public Vector3 normal { get; internal set; }
         public float distance { get; internal set; }
-        public Transform transform => collider == null ? null : collider.transform;
     }
 
     public class Collider : Component

@@ -69,9 +69,5 @@ namespace UnityEngine
                 Write();
             }
         }
-
-        public static void Save()
-        {
-        }
     }
 }

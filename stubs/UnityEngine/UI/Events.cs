@@ -132,19 +132,9 @@ namespace UnityEngine.Events
             (m_PersistentCalls ??= new List<PersistentCall>()).Add(call);
         }
 
-        public void RemoveAllListeners()
-        {
-            m_Calls = null;
-        }
-
         protected void AddCall(Delegate call)
         {
             (m_Calls ??= new List<Delegate>()).Add(call);
-        }
-
-        protected void RemoveCall(Delegate call)
-        {
-            m_Calls?.RemoveAll(d => d.Equals(call));
         }
 
         // Persistent calls first, then a snapshot of the runtime listeners.
@@ -165,7 +155,6 @@ namespace UnityEngine.Events
     public class UnityEvent : UnityEventBase
     {
         public void AddListener(UnityAction call) { AddCall(call); }
-        public void RemoveListener(UnityAction call) { RemoveCall(call); }
 
         public void Invoke()
         {
@@ -180,7 +169,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0> : UnityEventBase
     {
         public void AddListener(UnityAction<T0> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0)
         {
@@ -195,7 +183,6 @@ namespace UnityEngine.Events
     public class UnityEvent<T0, T1> : UnityEventBase
     {
         public void AddListener(UnityAction<T0, T1> call) { AddCall(call); }
-        public void RemoveListener(UnityAction<T0, T1> call) { RemoveCall(call); }
 
         public void Invoke(T0 arg0, T1 arg1)
         {

@@ -10,12 +10,6 @@ namespace UnityEngine.UI
     {
         [SerializeField] private bool m_Interactable = true;
 
-        public bool interactable
-        {
-            get { return m_Interactable; }
-            set { m_Interactable = value; }
-        }
-
         protected virtual void Awake() { }
 
         public virtual bool IsActive()
