@@ -37,7 +37,7 @@ namespace UnityEngine.Playables
         public void Evaluate()
         {
             Build();
-            Process(0f);
+            Process();
         }
 
         internal void PlayGraph()
@@ -68,7 +68,7 @@ namespace UnityEngine.Playables
         }
 
         // Plays, prepares and pauses clips for the current time; a clip jumped over in one step still plays once.
-        private void Process(float deltaTime)
+        private void Process()
         {
             List<Clip> graph = clips;
             FrameData info = new FrameData();
@@ -108,11 +108,11 @@ namespace UnityEngine.Playables
             currentTime += Time.deltaTime;
             if (currentTime < duration)
             {
-                Process(Time.deltaTime);
+                Process();
                 return;
             }
             currentTime = duration;
-            Process(Time.deltaTime);
+            Process();
             List<Clip> graph = clips;
             if (!playing || graph == null)
             {
