@@ -42,6 +42,8 @@ public class MenuCollectionAlermScenes : MenuCollection
     {
         base.OpenMenu();
 
+        selectSceneIndex = GlobalConfig.Config.alermSceneIndex;
+
         SelectCircleUpdate();
 
         for (int i = 0; i < transform.parent.childCount; i++)

@@ -9,7 +9,7 @@ public class ToggleController : MonoBehaviour
     int currentIndex;
     public int CurrentIndex { get { return currentIndex; } }
 
-    void Destory()
+    void OnDestroy()
     {
         if (ToggleController.initialized) ToggleController.initialized = false;
     }

@@ -433,6 +433,7 @@ public class UserConfig : ConfigManager
                {
                    if (p)
                    {
+                       PlayerPrefs.SetInt(GlobalConfig.Keys.INITIALIZED, 1);
                        ScreenFadeManager.Instance.FadeOut(0.5f, Color.black, () =>
                        {
                            // グラス装着のチュートリアルへ

@@ -167,6 +167,15 @@ namespace Host
                 Engine.Print("(" + target.name + " is not active)");
                 return;
             }
+            for (Transform t = target.transform; t != null; t = t.parent)
+            {
+                CanvasGroup group = t.GetComponent<CanvasGroup>();
+                if (group != null && !group.interactable)
+                {
+                    Engine.Print("(" + target.name + " is not interactable: " + t.name + ")");
+                    return;
+                }
+            }
             PointerEventData data = new PointerEventData(EventSystem.current);
             for (Transform t = target.transform; t != null; t = t.parent)
             {
@@ -244,6 +253,24 @@ namespace Host
             if (sr != null)
             {
                 s += " sprite=" + (sr.sprite != null ? sr.sprite.name : "none");
+            }
+            Light light = go.GetComponent<Light>();
+            if (light != null)
+            {
+                s += " color=(" + F(light.color.r) + ", " + F(light.color.g) + ", " + F(light.color.b) + ") intensity=" + F(light.intensity);
+            }
+            Animator animator = go.GetComponent<Animator>();
+            if (animator != null)
+            {
+                s += " animator=[" + string.Join(" ", animator.ParameterValues()) + "]";
+            }
+            SkinnedMeshRenderer face = go.GetComponent<SkinnedMeshRenderer>();
+            if (face != null && face.sharedMesh != null)
+            {
+                for (int i = 0; i < face.sharedMesh.blendShapeCount; i++)
+                {
+                    s += " " + face.sharedMesh.GetBlendShapeName(i) + "=" + F(face.GetBlendShapeWeight(i));
+                }
             }
             Engine.Print(s);
         }

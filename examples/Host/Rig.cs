@@ -41,7 +41,6 @@ namespace Host
             GameObject cam = B.Go("Main Camera", rig.Head, typeof(Camera), typeof(VRBaseRaycaster), typeof(VRDeviceHead));
             cam.tag = "MainCamera";
             rig.Camera = cam.GetComponent<Camera>();
-            rig.Camera.cullingMask = ~(1 << Layer("Actor"));
 
             GameObject fade = B.Go("BlinkFade", cam.transform, typeof(Canvas));
             rig.Blink = B.Add<BlinkFadeManager>(fade);

@@ -41,19 +41,20 @@ namespace Host
             slot = 0;
             Rig rig = Rig.Build(Vector3.zero, 0f, true);
             Rig.Floor(null);
-            Alerm alerm = B.Add<Alerm>(B.Go("Alerm"));
+            // Actors built active and before Alerm, so that their Start runs before Alerm.Start hides them.
             var actors = new List<Alerm.Actor>();
             foreach (AppTitle t in Titles(elf))
             {
-                actors.Add(new Alerm.Actor { appTitle = t, actor = AlarmActor(t.ToString(), rig, false) });
+                actors.Add(new Alerm.Actor { appTitle = t, actor = AlarmActor(t.ToString(), rig) });
             }
+            Alerm alerm = B.Add<Alerm>(B.Go("Alerm"));
             B.Set(alerm, "actors", actors.ToArray());
             RoomParts(alerm, rig, "Replay", "ReturnTitle");
             B.Set(alerm, "environments", Envs());
 
             Transform timelines = B.Go("Timelines").transform;
-            B.Set(alerm, "timelines", Takes("AlermTimeline", timelines, 4, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.HeadLook,
-                Kind.Blink, Kind.SmileMouth, Kind.EyeClose, Kind.Motion, Kind.End));
+            B.Set(alerm, "timelines", Takes("AlermTimeline", timelines, 4, Kind.Emotion, Kind.Voice, Kind.HeadLook, Kind.Blink,
+                Kind.LargeMouth, Kind.SmileMouth, Kind.EyeClose, Kind.Motion, Kind.End));
             B.Set(alerm, "snoozeTimelines", Takes("SnoozeTimeline", timelines, 4, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.Motion));
             B.Set(alerm, "wakeupTimelines", Takes("WakeupTimeline", timelines, 2, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.SmileMouth));
             B.Set(alerm, "reactionTimelines", Takes("ReactionTimeline", timelines, 4, Kind.Reaction, Kind.Emotion, Kind.Voice));
@@ -71,9 +72,9 @@ namespace Host
         }
 
         // The alarm's actor: the room actor (face and gaze parts) with a head collider on the Reaction layer.
-        static GameObject AlarmActor(string title, Rig rig, bool active)
+        static GameObject AlarmActor(string title, Rig rig)
         {
-            GameObject a = Actor(title, null, rig, active);
+            GameObject a = Actor(title, null, rig, true);
             GameObject head = B.Go("ReactionCollider", a.transform);
             head.layer = Rig.Layer("Reaction");
             head.transform.localPosition = new Vector3(0, 1.4f, 0);
@@ -127,7 +128,8 @@ namespace Host
             return t;
         }
 
-        // `count` actor timelines named name0.., each with clips of these kinds (voice, face, motion, end...).
+        // `count` actor timelines named name0.., each with clips of these kinds (voice, face, motion, end...),
+        // in this order (mouth clips after the clips they overlap, as in ActorTimeline).
         static PlayableDirector[] Takes(string name, Transform parent, int count, params Kind[] kinds)
         {
             var directors = new PlayableDirector[count];
@@ -235,8 +237,8 @@ namespace Host
             B.Set(title, "player", rig.Player);
             B.Set(title, "animator", actor.GetComponent<Animator>());
             TitlePlayableAsset logo = new TitlePlayableAsset { phase = TitlePlayableBehaviour.Phase.Logo };
-            B.Set(title, "elfTimeline", Take("ElfTimeline", null, 0, new[] { Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.HeadLook,
-                Kind.Blink, Kind.SmileMouth, Kind.Motion }, (logo, 0, 1)));
+            B.Set(title, "elfTimeline", Take("ElfTimeline", null, 0, new[] { Kind.Emotion, Kind.Voice, Kind.HeadLook, Kind.Blink,
+                Kind.LargeMouth, Kind.SmileMouth, Kind.Motion }, (logo, 0, 1)));
             Gaze("AlermIcon", null, Slot(), title, "OnTransition", "Alerm");
             Gaze("FiguresIcon", null, Slot(), title, "OnTransition", "Figures");
             Gaze("QuitIcon", null, Slot(), title, "OnApplicaitonQuit");
@@ -248,13 +250,13 @@ namespace Host
             slot = 0;
             Rig rig = Rig.Build(Vector3.zero);
             Rig.Floor(null);
-            GameObject actor = AlarmActor("ElfSwim", rig, true);
+            GameObject actor = AlarmActor("ElfSwim", rig);
             VGElfAlerm alerm = B.Add<VGElfAlerm>(B.Go("VGElfAlerm"));
             B.Set(alerm, "actor", actor.transform);
             RoomParts(alerm, rig, "Replay", "ReturnTitle");
             Transform timelines = B.Go("Timelines").transform;
-            B.Set(alerm, "timelines", Takes("AlermTimeline", timelines, 4, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.HeadLook,
-                Kind.Blink, Kind.SmileMouth, Kind.EyeClose, Kind.Motion, Kind.End));
+            B.Set(alerm, "timelines", Takes("AlermTimeline", timelines, 4, Kind.Emotion, Kind.Voice, Kind.HeadLook, Kind.Blink,
+                Kind.LargeMouth, Kind.SmileMouth, Kind.EyeClose, Kind.Motion, Kind.End));
             B.Set(alerm, "snoozeTimelines", Takes("SnoozeTimeline", timelines, 1, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.Motion));
             B.Set(alerm, "wakeupTimelines", Takes("WakeupTimeline", timelines, 2, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.SmileMouth));
             B.Set(alerm, "wakeupPosition", Place("WakeupPosition", new Vector3(1.2f, 0, 2f), 200f));

@@ -117,6 +117,7 @@ namespace Host
 
             B.Set(tween, "tutorialGroup", panel);
             Image help = B.Image("HelpTips", canvas);
+            help.transform.localPosition = new Vector3(0, -300f, 0);
             help.enabled = false;
             B.Set(tween, "helpTips", help);
             B.Set(tween, "clearEffect", B.Add<ParticleSystem>(B.Go("ClearEffect")));
@@ -154,6 +155,8 @@ namespace Host
         static void TopScene()
         {
             Rig rig = Rig.Build(Vector3.zero);
+            // The actor is hidden until the door opens (Top.ActorActivate shows the Actor layer).
+            rig.Camera.cullingMask = ~(1 << Rig.Layer("Actor"));
             Top top = B.Add<Top>(B.Go("Top"));
             Transform rooms = Room(top, rig);
             B.Set(top, "playerStandPosition", B.Go("PlayerStandPosition").transform);
@@ -161,7 +164,7 @@ namespace Host
             var zones = new Top.TimeZoneObjects[5];
             for (int i = 0; i < 5; i++)
             {
-                GlobalConfig.Environment env = Env(rooms, i % 4, i == 4 ? "AfternoonSwim" : null);
+                GlobalConfig.Environment env = Env(rooms, i == 4 ? 1 : i, i == 4 ? "AfternoonSwim" : null);
                 zones[i] = new Top.TimeZoneObjects { environment = env, actorTimelineDirector = ActorTimeline(env.room.transform) };
             }
             B.Set(top, "timeZoneObjects", zones);
@@ -331,10 +334,10 @@ namespace Host
             Image open = B.Image("Open", go.transform);
             Box(open.gameObject, Slot());
             B.Button(open.gameObject, menu, "OpenMenu");
-            Gaze("Decision", go.transform, Slot(), menu, "Decision");
-            Gaze("Close", go.transform, Slot(), menu, "CloseMenu");
+            // The choices, then Decision and Close: opening moves each child of the collection to its position
+            // and turns its collider on; closing brings them back and turns them off.
             var images = new Image[items.Length];
-            var positions = new Transform[items.Length];
+            var positions = new Transform[items.Length + 2];
             for (int i = 0; i < items.Length; i++)
             {
                 images[i] = B.Image(items[i], group.transform);
@@ -342,6 +345,11 @@ namespace Host
                 B.Add<MenuCollectionItem>(images[i].gameObject);
                 Box(images[i].gameObject, group.transform.position).enabled = false;
                 B.Button(images[i].gameObject, menu, "ChooseMenu", images[i]);
+            }
+            Gaze("Decision", group.transform, group.transform.position, menu, "Decision").GetComponent<BoxCollider>().enabled = false;
+            Gaze("Close", group.transform, group.transform.position, menu, "CloseMenu").GetComponent<BoxCollider>().enabled = false;
+            for (int i = 0; i < positions.Length; i++)
+            {
                 positions[i] = B.Go("Position" + i, go.transform).transform;
                 positions[i].position = Slot();
             }
@@ -405,14 +413,15 @@ namespace Host
             return a;
         }
 
-        // The actor's timeline of a room: voice, face, gaze, blink, eyes, mouth and motion clips.
+        // The actor's timeline of a room: voice, face, gaze, blink, eyes, mouth and motion clips. Every clip but a
+        // mouth clip resets the mouth each frame, so the mouth clips come after the clips they overlap.
         static PlayableDirector ActorTimeline(Transform room)
         {
             VoicePlayableAsset voice = new VoicePlayableAsset { behaviourType = Kind.Voice, voiceClip = Clip("voice_" + room.name.ToLower(), 2f) };
             FacialPlayableAsset Face(Kind kind) => new FacialPlayableAsset { behaviourType = kind, emotionType = FacialPlayableAsset.EmotionType.Smile1 };
             return Director("ActorTimeline", room,
-                (Face(Kind.Emotion), 0, 3), (voice, 0.5, 2), (Face(Kind.LargeMouth), 0.5, 2), (Face(Kind.HeadLook), 1, 1),
-                (Face(Kind.Blink), 2, 0.5), (Face(Kind.SmileMouth), 2.5, 0.5), (Face(Kind.EyeClose), 3, 0.5),
+                (Face(Kind.Emotion), 0, 3), (voice, 0.5, 2), (Face(Kind.HeadLook), 1, 1), (Face(Kind.Blink), 2, 0.5),
+                (Face(Kind.LargeMouth), 0.5, 2), (Face(Kind.SmileMouth), 2.5, 0.5), (Face(Kind.EyeClose), 3, 0.5),
                 (new MotionlPlayableAsset { behaviourType = Kind.Motion, motionType = MotionlPlayableAsset.MotionType.M2 }, 3.5, 1));
         }
 

@@ -62,6 +62,7 @@ namespace Game.Tests
             {
                 Engine.SetHeadPose(Vector3.zero, Quaternion.Euler(60, 0, 0));
                 Do("wait 0.1");
+                Assert.Equal(new Vector3(0, -300f, 0), Find("PlayerCanvas/HelpTips").transform.localPosition);
                 Assert.True(Find("PlayerCanvas/ProcessButton").activeSelf && !Find("PlayerCanvas/ProcessButton/TapToNext").activeSelf);
                 Hold();
                 Engine.SetHeadPose(Vector3.zero, Quaternion.identity);
@@ -157,6 +158,7 @@ namespace Game.Tests
             Assert.True(Active("ExcursionsItems") && Active("Tips/ExcTips1") && Find("ElfSwim").GetComponent<MirrorLight.EyeExtension>().enabled);
             Do("gaze ExcursionsItems/AlermIcon", "wait 1.7");
             Assert.Equal("Alerm (Elf)", SceneManager.GetActiveScene().name);
+            Assert.NotEqual(0, Find("Player/Head/Main Camera").GetComponent<Camera>().cullingMask & (1 << LayerMask.NameToLayer("Actor")));
         }
 
         [Fact]
@@ -174,6 +176,7 @@ namespace Game.Tests
                     Assert.Equal((setting != 0, setting != 2), (TCVRBehaviour.Instance.ThumbConEnabled, TCVRBehaviour.Instance.VerticalMoveEnabled && TCVRBehaviour.Instance.HorizontalMoveEnabled));
                 }
                 Assert.True(Active(app == "SagiriSwim" ? "Rooms/RoomAfternoonSwim" : "Rooms/RoomAfternoon"));
+                Assert.Equal(Color.white, Find("ActorLight").GetComponent<Light>().color);
                 Do("wait 9.5", "gaze Exc1", "wait 0.1");
                 Assert.False(Active("Exc1") || Active("Tips/ExcTips0"));
                 Do(app == "SagiriSwim" ? "gaze Door" : "gaze RoomDoor", "wait 5", "click ExcursionsItems/QuitIcon", "key Escape", "wait 0.6");
@@ -190,22 +193,26 @@ namespace Game.Tests
             Do("click Collections/AlermTimer/Open", "wait 0.3");
             Assert.False(Find("Collections/AlermScenes").activeSelf);
             Assert.Equal(1f, Find("Collections/AlermTimer/Collection").GetComponent<CanvasGroup>().alpha);
-            Do("click Collections/AlermTimer/Collection/20", "click Collections/AlermTimer/Decision", "wait 0.3");
+            Do("click Collections/AlermTimer/Collection/20", "click Collections/AlermTimer/Collection/Decision", "wait 0.3");
             Assert.Equal(1200f, GlobalConfig.Config.alermTimer);
             Assert.True(Find("Collections/AlermScenes").activeSelf);
             Assert.Equal("alermtimer_20", Find("Collections/AlermTimer/Open").GetComponent<Image>().sprite.name);
             Assert.Equal(0f, Find("Collections/AlermTimer/Collection").GetComponent<CanvasGroup>().alpha);
             Do("click Collections/Excursions/Open");
             Assert.False(Find("Collections/Excursions/MenuPopUp").activeSelf);
-            Do("click Collections/Excursions/Close");
+            Do("click Collections/Excursions/Collection/Close");
             Assert.True(Find("Collections/Excursions/MenuPopUp").activeSelf);
-            Do("click Collections/TimeZone/Open", "click Collections/TimeZone/Collection/Night", "click Collections/TimeZone/Decision", "wait 1.2");
+            Do("click Collections/TimeZone/Open", "click Collections/TimeZone/Collection/Night", "click Collections/TimeZone/Collection/Decision", "wait 1.2");
             Assert.Equal(GlobalConfig.Config.TimeZoneList.Night, GlobalConfig.Config.TimeZone);
             Assert.Equal(2, Engine.Output.Count(l => l == "[scene] load Top"));
-            Do("click Collections/AlermScenes/Open", "click Collections/AlermScenes/Collection/2", "click Collections/AlermScenes/Decision");
+            GlobalConfig.Config.alermSceneIndex = 2;
+            Do("click Collections/AlermScenes/Open", "click Collections/AlermScenes/Collection/Decision");
             Assert.Equal(2, GlobalConfig.Config.alermSceneIndex);
             Do("wait 1.2");
             Assert.Equal("Alerm", SceneManager.GetActiveScene().name);
+            Do("gaze StartTrigger", "wait 3");
+            Assert.True(Printed("[sound] play voice_alermtimeline2") && !Printed("[exception]"));
+            Assert.Equal(2, Find("SagiriCasual").GetComponent<Animator>().GetInteger("EMOTION"));
         }
 
         [Fact]
@@ -213,7 +220,9 @@ namespace Game.Tests
         {
             Room(typeof(TopElf), true, true, GlobalConfig.Config.TimeZoneList.Afternoon);
             Start("ElfSwim", "Top (Elf)");
-            Do("click Collections/Figures/Open", "click Collections/Figures/Collection/3", "click Collections/Figures/Decision", "wait 1.2");
+            Do("gaze Collections/Figures/Collection/Decision", "wait 1.2");
+            Assert.Equal("Top (Elf)", SceneManager.GetActiveScene().name);
+            Do("click Collections/Figures/Open", "click Collections/Figures/Collection/3", "wait 0.3", "gaze Collections/Figures/Collection/Decision", "wait 2.2");
             Assert.Equal(3, GlobalConfig.Config.figureIndex);
             Assert.Equal("Figures (Elf)", SceneManager.GetActiveScene().name);
         }
@@ -232,9 +241,10 @@ namespace Game.Tests
             Do("wait 0.75");
             Assert.Equal("LookOut", actor.GetComponent<HeadLookController>().lookTarget.name);
             Do("wait 0.75");
-            Assert.True(animator.GetBool("EYE BLINK") && !actor.GetComponent<UnityChanMorph>().useBigMouth);
+            Assert.True(animator.GetBool("EYE BLINK") && actor.GetComponent<UnityChanMorph>().useBigMouth);
             Assert.Equal("Main Camera", actor.GetComponent<HeadLookController>().lookTarget.name);
             Do("wait 0.5");
+            Assert.False(actor.GetComponent<UnityChanMorph>().useBigMouth);
             Assert.Equal(0f, face.GetBlendShapeWeight(0));
             Assert.False(animator.GetBool("EYE BLINK"));
             Do("wait 0.5");
@@ -286,13 +296,14 @@ namespace Game.Tests
 
             SkinnedMeshRenderer face = Find("ElfSwim/Spine/Head/Face").GetComponent<SkinnedMeshRenderer>();
             actor.GetComponent<MirrorLight.EyeExtension>().enabled = true;
+            Do("wait 0.2");
+            Assert.Equal(0f, face.GetBlendShapeWeight(1));
             Engine.SetHeadPose(head.position - cam.parent.position + new Vector3(0, 0, -0.1f), Quaternion.identity);
-            Do("wait 0.2");
-            float near = face.GetBlendShapeWeight(1);
-            Assert.True(near > 100f);
+            Do("wait 1");
+            Assert.Equal(100f, face.GetBlendShapeWeight(1));
             Engine.SetHeadPose(Vector3.zero, Quaternion.identity);
-            Do("wait 0.2");
-            Assert.True(face.GetBlendShapeWeight(1) < near);
+            Do("wait 1");
+            Assert.Equal(0f, face.GetBlendShapeWeight(1));
         }
 
         [Fact]

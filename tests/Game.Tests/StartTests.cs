@@ -140,6 +140,10 @@ namespace Game.Tests
             Assert.Equal(1, PlayerPrefs.GetInt(Keys.INITIALIZED));
             Assert.Equal("SetupGoggle", Scene);
             Assert.Equal("Top", SetupGoggle.nextScene);
+            int decisions = Engine.Output.FindAll(line => line == "[sound] play se_decision_2").Count;
+            Start("SagiriCasual", "UserConfig");
+            Do("wait 0.5");
+            Assert.Equal(decisions, Engine.Output.FindAll(line => line == "[sound] play se_decision_2").Count);
         }
 
         [Fact]
@@ -229,6 +233,7 @@ namespace Game.Tests
             SaveThumbCon("ThumbCon");
             Assert.Equal("さむコンのチュートリアルを確認しますか？", TextOf(Alert + "Notice"));
             Do("click " + Alert + "Selectable/Positive", "wait 1");
+            Assert.Equal(1, PlayerPrefs.GetInt(Keys.INITIALIZED));
             Assert.Equal("SetupGoggle", Scene);
             Assert.Equal("Tutorial", SetupGoggle.nextScene);
             Assert.Equal("Top", TCVRTutorial.nextScene);

@@ -1,5 +1,6 @@
 // Stand-in for Unity's Animator: parameters and look-at IK values are kept and readable; nothing is animated.
 using System.Collections.Generic;
+using System.Linq;
 
 namespace UnityEngine
 {
@@ -22,6 +23,9 @@ namespace UnityEngine
         public void SetInteger(string name, int value) => ints[name] = value;
 
         public int GetInteger(string name) => ints.TryGetValue(name, out int v) ? v : 0;
+
+        // Stand-in extra for the Host's `show`: every parameter set so far, as NAME=value.
+        public IEnumerable<string> ParameterValues() => ints.Select(p => p.Key + "=" + p.Value).Concat(bools.Select(p => p.Key + "=" + p.Value));
 
         public void SetLookAtWeight(float weight, float bodyWeight = 0f, float headWeight = 1f, float eyesWeight = 0f, float clampWeight = 0.5f)
         {

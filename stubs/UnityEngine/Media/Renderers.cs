@@ -57,6 +57,10 @@ namespace UnityEngine
 
         public int GetBlendShapeIndex(string blendShapeName) => m_BlendShapeNames.IndexOf(blendShapeName);
 
+        public int blendShapeCount => m_BlendShapeNames.Count;
+
+        public string GetBlendShapeName(int shapeIndex) => m_BlendShapeNames[shapeIndex];
+
         // Only the shape's name is kept (the Host names a face's shapes this way).
         public void AddBlendShapeFrame(string shapeName, float frameWeight, Vector3[] deltaVertices, Vector3[] deltaNormals, Vector3[] deltaTangents)
         {
@@ -90,7 +94,7 @@ namespace UnityEngine
             {
                 m_BlendShapeWeights.Add(0f);
             }
-            m_BlendShapeWeights[index] = value;
+            m_BlendShapeWeights[index] = Mathf.Clamp(value, 0f, 100f);
         }
     }
 
