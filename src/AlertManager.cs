@@ -3,9 +3,9 @@
  * and reports the user's answer through a stored callback. Each show method writes the texts,
  * stores its callback, calls OpenAnimation (which turns on bg and fetches its CanvasGroup) and
  * switches on one button group. The panel's buttons later call OnResult or OnInputResult, which
- * play a sound, invoke the stored callback and start CloseAnimation. When that animation finishes,
- * OnFinalize hides every button group and the background. Only one callback of each kind is held,
- * so a new show replaces any answer still pending.
+ * play a sound, start CloseAnimation and invoke the stored callback. When that animation finishes,
+ * OnFinalize hides every button group and the background, unless a new show has stopped it first.
+ * Only one callback of each kind is held, so a new show replaces any answer still pending.
  */
 using GlobalConfig;
 using UnityEngine;
@@ -332,10 +332,11 @@ public class AlertManager : MonoBehaviour
     /// <summary>
     /// Scale and alpha are reset before the tweens start, so every open begins at 0.9 scale and
     /// alpha 0. After 0.25 s it reaches scale 1 and alpha 1, even if a close tween was only part of
-    /// the way through.
+    /// the way through: that tween is killed, so its OnFinalize does not hide the new alert.
     /// </summary>
     private void OpenAnimation() {
         OnInitialize();
+        DOTween.Kill(contents);
 
         contents.localScale = new Vector3(0.9f, 0.9f, 0.9f);
         canvasGroup.alpha = 0f;
@@ -380,8 +381,8 @@ public class AlertManager : MonoBehaviour
     #endregion
 
     /// <summary>
-    /// Called by the buttons of the choice and confirmation layouts. The callback runs before the
-    /// close tween starts.
+    /// Called by the buttons of the choice and confirmation layouts. The close tween starts before
+    /// the callback runs, so an alert the callback shows stays open.
     /// </summary>
     public void OnResult(bool result) {
 
@@ -392,10 +393,10 @@ public class AlertManager : MonoBehaviour
             SoundManager.Instance.PlaySE("se_cancel");
         }
 
+        CloseAnimation();
         if (onCompleteEvent != null) {
             onCompleteEvent(result);
         }
-        CloseAnimation();
     }
 
     /// <summary>
@@ -410,11 +411,11 @@ public class AlertManager : MonoBehaviour
             SoundManager.Instance.PlaySE("se_cancel");
         }
 
+        CloseAnimation();
+
         if (onTextInputCompleteEvent != null) {
             onTextInputCompleteEvent(result, inputField.text);
         }
-
-        CloseAnimation();
 
         inputField.text = string.Empty;
     }

@@ -48,7 +48,7 @@ public class EyeExtension : MonoBehaviour
         // 距離が近い時
         if (distance < distanceThreshold)
         {
-            weight += Time.deltaTime * eyeCloseSpeed;
+            weight = Mathf.Min(weight + Time.deltaTime * eyeCloseSpeed, 100f);
         }
         // 通常時
         else if (weight > weightThreshold)
@@ -69,7 +69,7 @@ public class EyeExtension : MonoBehaviour
             foreach (string blendShape in targetBlendShapeNames)
             {
                 if (targetMesh.sharedMesh.GetBlendShapeIndex(blendShape) < 0)
-                    break;
+                    continue;
 
                 if (targetMesh.GetBlendShapeWeight(targetMesh.sharedMesh.GetBlendShapeIndex(blendShape)) > -1f)
                 {
@@ -85,7 +85,7 @@ public class EyeExtension : MonoBehaviour
             foreach (string blendShape in optionTargetBlendShapeNames)
             {
                 if (targetMesh.sharedMesh.GetBlendShapeIndex(blendShape) < 0)
-                    break;
+                    continue;
 
                 if (targetMesh.GetBlendShapeWeight(targetMesh.sharedMesh.GetBlendShapeIndex(blendShape)) > -1f)
                 {

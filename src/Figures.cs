@@ -216,7 +216,7 @@ public class Figures : MonoBehaviour
 
     public void PlayVoice()
     {
-        sceneContent.figures[GlobalConfig.Config.figureIndex].voicePlayer.Play();
+        System.Array.Find(sceneContent.figures, f => f.figureId == GlobalConfig.Config.figureIndex).voicePlayer.Play();
     }
 
     #endregion

@@ -70,7 +70,6 @@ public class MenuCollectionAlermScenes : MenuCollection
         base.Decision();
 
 
-        SoundManager.Instance.PlaySE("se_decision_1");
         GlobalConfig.Config.alermSceneIndex = selectSceneIndex;
         BlinkFadeManager.Instance.FadeOut(1f, () => {
             if (AppBuildSettings.ActiveTitle == AppBuildSettings.AppTitleList.ElfSwim)

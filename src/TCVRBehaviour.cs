@@ -156,7 +156,7 @@ public class TCVRBehaviour : MonoBehaviour
     {
         teleport = GetComponent<TCVRTeleport>();
 
-        GameObject go = Instantiate(new GameObject());
+        GameObject go = new GameObject();
         vectorObj = go.transform;
         vectorObj.name = "VectorObject";
         vectorObj.SetParent(playerHead.transform);
@@ -190,6 +190,7 @@ public class TCVRBehaviour : MonoBehaviour
                         OnTouchStay(touch);
                         break;
                     case TouchPhase.Ended:
+                    case TouchPhase.Canceled:
                         OnTouchEnd(touch);
                         break;
                     default:

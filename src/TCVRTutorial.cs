@@ -418,6 +418,7 @@ public class TCVRTutorial : MonoBehaviour
         else
         {
             gazeTimer = 0f;
+            isGazing = false;
             sound.StopGazeSound();
             if (gazeLoop.gameObject.activeSelf)
             {

@@ -33,7 +33,7 @@ public class TCVRTutorialTween : MonoBehaviour
 
     void Awake()
     {
-        
+        helpTipsInitPosition = helpTips.transform.localPosition;
     }
 
     void Start()
@@ -158,11 +158,8 @@ public class TCVRTutorialTween : MonoBehaviour
         }
         else
         {
-            if (helpTipsInitPosition != Vector3.zero)
-            {
-                helpTips.transform.localPosition = helpTipsInitPosition;
-                DOTween.Kill(helpTips);
-            }
+            helpTips.transform.localPosition = helpTipsInitPosition;
+            DOTween.Kill(helpTips);
         }
     }
 

@@ -160,6 +160,27 @@ public class TimelinePlayableBehaviour : PlayableBehaviour
                 facialController.EyeClose(false);
 
                 break;
+
+            // 口 : 大きい
+            case BehaviourType.LargeMouth:
+
+                facialController.SetMouth(false);
+
+                break;
+
+            // 口 : にっこり
+            case BehaviourType.SmileMouth:
+
+                facialController.SetSmile(false);
+
+                break;
+
+            // モーション
+            case BehaviourType.Motion:
+
+                animator.SetInteger("MOTION", -1);
+
+                break;
         }
     }
 
@@ -180,19 +201,11 @@ public class TimelinePlayableBehaviour : PlayableBehaviour
         {
             facialController.SetMouth(true);
         }
-        else
-        {
-            facialController.SetMouth(false);
-        }
 
         // 口 : にっこり
         if (behaviourType == TimelinePlayableBehaviour.BehaviourType.SmileMouth)
         {
             facialController.SetSmile(true);
-        }
-        else
-        {
-            facialController.SetSmile(false);
         }
 
         if (behaviourType == TimelinePlayableBehaviour.BehaviourType.Motion)
@@ -201,10 +214,6 @@ public class TimelinePlayableBehaviour : PlayableBehaviour
             playingMotionIndex = motionIndex;
 
             Debug.Log("in : " + playingMotionIndex);
-        }
-        else
-        {
-            animator.SetInteger("MOTION", -1);
         }
     }
 

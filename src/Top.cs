@@ -197,9 +197,18 @@ public class Top : MonoBehaviour
             BlinkFadeManager.Instance.FadeIn(1,
                 () =>
                 {
-                    doorOpenTrigger.SetActive(true);
-                    // レイキャストの有効化
-                    VRBaseRaycaster.Instance.raycastEnabled = true;
+                    if (isTutorialPlayed)
+                    {
+                        doorOpenTrigger.SetActive(true);
+                        // Tipsの有効化
+                        tipsRaycaster.RaycastEnabled = true;
+                        // レイキャストの有効化
+                        VRBaseRaycaster.Instance.raycastEnabled = true;
+                    }
+                    else
+                    {
+                        tutorialStartCollider.SetActive(true);
+                    }
                 });
         }
 

@@ -133,8 +133,16 @@ public class TopElf : MonoBehaviour
         {
             BlinkFadeManager.Instance.FadeIn(1f, () =>
             {
-                startCollider.SetActive(true);
-                VRBaseRaycaster.Instance.raycastEnabled = true;
+                if (isTutorialPlayed == true)
+                {
+                    startCollider.SetActive(true);
+                    tipsRaycaster.RaycastEnabled = true;
+                    VRBaseRaycaster.Instance.raycastEnabled = true;
+                }
+                else
+                {
+                    tutorialStartCollider.SetActive(true);
+                }
             });
         }
 

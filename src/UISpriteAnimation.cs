@@ -54,6 +54,8 @@ public class UISpriteAnimation : MonoBehaviour
 
                 if (!m_Loop)
                 {
+                    // 再生し直すと最初のスプライトから表示する
+                    m_CurrentNum = -1;
                     m_IsDone = true;
                     if (m_Callback != null)
                     {

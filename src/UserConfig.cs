@@ -197,7 +197,7 @@ public class UserConfig : ConfigManager
             generalMenuCanvas.interactable = true;
             generalMenuCanvas.blocksRaycasts = true;
 
-            onOpenConfigEvent();
+            if (onOpenConfigEvent != null) onOpenConfigEvent();
         });
     }
 
@@ -205,8 +205,8 @@ public class UserConfig : ConfigManager
     {
         SoundManager.Instance.PlaySE("se_decision_1", string.Empty);
 
-        generalMenuCanvas.interactable = true;
-        generalMenuCanvas.blocksRaycasts = true;
+        generalMenuCanvas.interactable = false;
+        generalMenuCanvas.blocksRaycasts = false;
 
         DOTween.To(
             () =>

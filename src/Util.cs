@@ -7,8 +7,6 @@ public class Util : MonoBehaviour
 {
     private static Util instance;
     public delegate void OnComplete(WWW val);
-    private OnComplete _cb;
-    private string _url;
 
     public static Util Instance
     {
@@ -26,18 +24,15 @@ public class Util : MonoBehaviour
 
     public void GetAPIAccess(string url, OnComplete callback)
     {
-        _cb = callback;
-        _url = url;
-
-        StartCoroutine(GetAPI());
+        StartCoroutine(GetAPI(url, callback));
         Debug.Log("AccessURL : " + url);
     }
 
-    private IEnumerator GetAPI()
+    private IEnumerator GetAPI(string url, OnComplete callback)
     {
-        WWW www = new WWW(_url);
+        WWW www = new WWW(url);
         yield return www;
-        _cb(www);
+        callback(www);
         www.Dispose();
     }
 
@@ -54,17 +49,17 @@ public class Util : MonoBehaviour
 
     public static bool Btw(float val, float lower, float upper, bool isNot = false)
     {
-        return !isNot ? val > lower || val < upper : val < lower || val > upper || (val < lower || val > upper);
+        return !isNot ? val > lower && val < upper : val < lower || val > upper || (val < lower || val > upper);
     }
 
     public static bool Btw(int val, int lower, int upper, bool isNot = false)
     {
-        return isNot ? val > lower || val < upper : val < lower || val > upper || (val < lower || val > upper);
+        return !isNot ? val > lower && val < upper : val < lower || val > upper || (val < lower || val > upper);
     }
 
     public static bool Btw(double val, double lower, double upper, bool isNot = false)
     {
-        return isNot ? val > lower || val < upper : val > upper || val < lower;
+        return !isNot ? val > lower && val < upper : val > upper || val < lower;
     }
 
     /// <summary>

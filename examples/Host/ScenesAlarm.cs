@@ -129,7 +129,7 @@ namespace Host
         }
 
         // `count` actor timelines named name0.., each with clips of these kinds (voice, face, motion, end...),
-        // in this order (mouth clips after the clips they overlap, as in ActorTimeline).
+        // in this order.
         static PlayableDirector[] Takes(string name, Transform parent, int count, params Kind[] kinds)
         {
             var directors = new PlayableDirector[count];

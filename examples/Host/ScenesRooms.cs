@@ -413,8 +413,7 @@ namespace Host
             return a;
         }
 
-        // The actor's timeline of a room: voice, face, gaze, blink, eyes, mouth and motion clips. Every clip but a
-        // mouth clip resets the mouth each frame, so the mouth clips come after the clips they overlap.
+        // The actor's timeline of a room: voice, face, gaze, blink, eyes, mouth and motion clips.
         static PlayableDirector ActorTimeline(Transform room)
         {
             VoicePlayableAsset voice = new VoicePlayableAsset { behaviourType = Kind.Voice, voiceClip = Clip("voice_" + room.name.ToLower(), 2f) };

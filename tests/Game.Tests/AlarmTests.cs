@@ -178,6 +178,20 @@ namespace Game.Tests
             Assert.True(Printed("[sound] play voice_sagiricasualfigure2"));
             Do("click Menu/ReturnTitle", "wait 0.6");
             Assert.Equal("Top", Scene);
+
+            // Figure ids that are not the figures' positions: the voice is still the shown figure's.
+            Engine.Reset();
+            Config.figureIndex = 3;
+            Host.Scenes.Register("SagiriCasual");
+            Engine.Start("Figures");
+            var contents = (Figures.SceneContent[])typeof(Figures).GetField("sceneContents", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(Find<Figures>());
+            foreach (Figures.Figure f in contents.SelectMany(c => c.figures))
+            {
+                f.figureId++;
+            }
+            Engine.Step();
+            Do("click Menu/PlayVoice");
+            Assert.True(Find(Figure).activeSelf && Printed("[sound] play voice_sagiricasualfigure2"));
         }
 
         [Fact]

@@ -254,6 +254,8 @@ namespace Game.Tests
             Assert.False(animator.GetBool("EYE CLOSE 1"));
 
             TimelineAsset timeline = new TimelineAsset();
+            timeline.AddClip(new MotionlPlayableAsset { behaviourType = TimelinePlayableBehaviour.BehaviourType.Motion, motionType = MotionlPlayableAsset.MotionType.M3 }, 0, 0.5);
+            timeline.AddClip(new FacialPlayableAsset { behaviourType = TimelinePlayableBehaviour.BehaviourType.LargeMouth }, 0, 0.5);
             timeline.AddClip(new FacialPlayableAsset { behaviourType = TimelinePlayableBehaviour.BehaviourType.Emotion, emotionType = FacialPlayableAsset.EmotionType.Sad1 }, 0, 0.5);
             timeline.AddClip(new FacialPlayableAsset { behaviourType = TimelinePlayableBehaviour.BehaviourType.Reaction }, 0, 0.5);
             PlayableDirector director = new GameObject("Reaction").AddComponent<PlayableDirector>();
@@ -262,6 +264,9 @@ namespace Game.Tests
             Do("wait 0.2");
             Assert.Equal(4, animator.GetInteger("EMOTION"));
             Assert.True(animator.GetBool("REACTION"));
+            Assert.True(animator.GetInteger("MOTION") == 2 && actor.GetComponent<UnityChanMorph>().useBigMouth);
+            Do("wait 0.5");
+            Assert.True(animator.GetInteger("MOTION") == -1 && !actor.GetComponent<UnityChanMorph>().useBigMouth);
         }
 
         [Fact]
@@ -301,6 +306,11 @@ namespace Game.Tests
             Engine.SetHeadPose(head.position - cam.parent.position + new Vector3(0, 0, -0.1f), Quaternion.identity);
             Do("wait 1");
             Assert.Equal(100f, face.GetBlendShapeWeight(1));
+            Engine.SetHeadPose(Vector3.zero, Quaternion.identity);
+            Do("wait 1");
+            Assert.Equal(0f, face.GetBlendShapeWeight(1));
+            Engine.SetHeadPose(head.position - cam.parent.position + new Vector3(0, 0, -0.1f), Quaternion.identity);
+            Do("wait 4");
             Engine.SetHeadPose(Vector3.zero, Quaternion.identity);
             Do("wait 1");
             Assert.Equal(0f, face.GetBlendShapeWeight(1));

@@ -31,6 +31,12 @@ namespace Game.Tests
             Assert.True(Printed("[sound] play se_decision_1"));
             Assert.Equal(new[] { "select False", "input True abc" }, answers);
             Assert.Equal("", Find(Alert + "TextInput/InputField").GetComponent<InputField>().text);
+            Do("wait 0.5");
+            AlertManager.Instance.ShowSelectableAlert("first", "yes", "no", p => AlertManager.Instance.ShowConfirmationAlert("second", "OK"));
+            Do("click " + Alert + "Selectable/Positive", "wait 0.5");
+            Assert.True(Shown("AlertManager/BG") && Shown(Alert + "Confirm"));
+            Assert.Equal("second", Find(Alert + "Notice").GetComponent<Text>().text);
+            answers.Clear();
 
             Host.Rig rig = Host.Rig.Build(Vector3.zero, 0f, true);
             WorldAlertManager world = WorldAlertManager.Instance;
@@ -40,7 +46,7 @@ namespace Game.Tests
             Assert.Equal("first", world.NoticeText);
             world.OnResult(true);
             Assert.True(Printed("[sound] play se_decision_a"));
-            Assert.Equal("world True", answers[2]);
+            Assert.Equal("world True", answers[0]);
             Do("wait 0.5");
             Assert.False(rig.WorldAlert.transform.Find("Contents").gameObject.activeSelf);
             world.Show("third");
@@ -150,9 +156,12 @@ namespace Game.Tests
         {
             Start("SagiriCasual", "SetupGoggle");
             string text = null;
+            string bundle = null;
             Util.Instance.GetAPIAccess("https://api.vrserial.example/cereal/api_cereal_check2.php?kbn=1&code=x", www => text = www.text);
+            Util.Instance.GetAPIAccess("https://assets.example/apps/viewer/abs/0/1.0.0/Android/common/fonts", www => bundle = www.text);
             Do("wait 0.1");
             Assert.Equal("0", text);
+            Assert.Contains("NotoSans", bundle);
             bool waited = false;
             Util.Instance.WaitTime(0.5f, () => waited = true);
             Do("wait 0.4");
@@ -160,6 +169,9 @@ namespace Game.Tests
             Do("wait 0.2");
             Assert.True(waited);
             Assert.Equal("1 MB", Util.GetByteFormat(1500000));
+            Assert.Equal((true, false, false, true), (Util.Btw(5f, 0f, 10f), Util.Btw(15f, 0f, 10f), Util.Btw(5f, 0f, 10f, true), Util.Btw(-1f, 0f, 10f, true)));
+            Assert.Equal((true, false, false, true), (Util.Btw(5, 0, 10), Util.Btw(15, 0, 10), Util.Btw(5, 0, 10, true), Util.Btw(-1, 0, 10, true)));
+            Assert.Equal((true, false, false, true), (Util.Btw(5.0, 0.0, 10.0), Util.Btw(15.0, 0.0, 10.0), Util.Btw(5.0, 0.0, 10.0, true), Util.Btw(-1.0, 0.0, 10.0, true)));
             Assert.Matches(new Regex(@"^http://a/b\?x=1&t=\d{14}$"), Util.SetTimestamp("http://a/b?x=1"));
             Assert.Matches(new Regex(@"^http://a/b\?t=\d{14}$"), Util.SetTimestamp("http://a/b"));
         }

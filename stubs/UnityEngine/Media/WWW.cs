@@ -14,14 +14,15 @@ namespace UnityEngine
     public class WWW : CustomYieldInstruction, IDisposable
     {
         private readonly Web.Response response;
+        private readonly int frame = Time.frameCount;
 
-        // The request is made at once, so `yield return www` goes on next frame.
+        // The request is made at once, and `yield return www` goes on next frame.
         public WWW(string url)
         {
             response = Web.Request("GET", url, null, null);
         }
 
-        public override bool keepWaiting => false;
+        public override bool keepWaiting => Time.frameCount == frame;
 
         public string text => response.code == 0 ? "" : System.Text.Encoding.UTF8.GetString(response.data);
 
