@@ -3,6 +3,7 @@ using UnityEngine;
 using UnityEngine.SceneManagement;
 using UnityEngine.UI;
 using UnityEngine.Playables;
+using UnityEngine.Events;
 using DG.Tweening;
 using MirrorLight;
 
@@ -172,44 +173,31 @@ public class Top : MonoBehaviour
         Vector3 distance = (player.position - playerCamera.transform.position);
         player.position = new Vector3(player.position.x + distance.x, player.position.y, player.position.z + distance.z);
 
+        // 起動時の目覚めの後も、シーンに戻った時のフェードインの後も同じ状態にする
+        UnityAction onOpenEyes = () =>
+        {
+            if (isTutorialPlayed)
+            {
+                doorOpenTrigger.SetActive(true);
+                // Tipsの有効化
+                tipsRaycaster.RaycastEnabled = true;
+                // レイキャストの有効化
+                VRBaseRaycaster.Instance.raycastEnabled = true;
+            }
+            else
+            {
+                tutorialStartCollider.SetActive(true);
+            }
+        };
+
         if (!launched)
         {
-            BlinkFadeManager.Instance.WakeUpBlink(
-             () =>
-             {
-                 if (isTutorialPlayed)
-                 {
-                     doorOpenTrigger.SetActive(true);
-                     // Tipsの有効化
-                     tipsRaycaster.RaycastEnabled = true;
-                     // レイキャストの有効化
-                     VRBaseRaycaster.Instance.raycastEnabled = true;
-                 }
-                 else
-                 {
-                     tutorialStartCollider.SetActive(true);
-                 }
-             });
+            BlinkFadeManager.Instance.WakeUpBlink(onOpenEyes);
             launched = true;
         }
         else
         {
-            BlinkFadeManager.Instance.FadeIn(1,
-                () =>
-                {
-                    if (isTutorialPlayed)
-                    {
-                        doorOpenTrigger.SetActive(true);
-                        // Tipsの有効化
-                        tipsRaycaster.RaycastEnabled = true;
-                        // レイキャストの有効化
-                        VRBaseRaycaster.Instance.raycastEnabled = true;
-                    }
-                    else
-                    {
-                        tutorialStartCollider.SetActive(true);
-                    }
-                });
+            BlinkFadeManager.Instance.FadeIn(1, onOpenEyes);
         }
 
         // 時間選択の背景セット

@@ -111,39 +111,28 @@ public class TopElf : MonoBehaviour
         Vector3 adj = player.position - playerCamera.transform.position;
         player.position = new Vector3(player.position.x + adj.x, player.position.y, player.position.z + adj.z);
 
-        //フェードイン
+        //フェードイン (起動時の目覚めの後も、シーンに戻った時も同じ状態にする)
+        UnityAction onOpenEyes = () =>
+        {
+            if (isTutorialPlayed == true)
+            {
+                startCollider.SetActive(true);
+                tipsRaycaster.RaycastEnabled = true;
+                VRBaseRaycaster.Instance.raycastEnabled = true;
+            }
+            else
+            {
+                tutorialStartCollider.SetActive(true);
+            }
+        };
         if (launched == false)
         {
-            BlinkFadeManager.Instance.WakeUpBlink(() =>
-            {
-                if (isTutorialPlayed == true)
-                {
-                    startCollider.SetActive(true);
-                    tipsRaycaster.RaycastEnabled = true;
-                    VRBaseRaycaster.Instance.raycastEnabled = true;
-                }
-                else
-                {
-                    tutorialStartCollider.SetActive(true);
-                }
-            });
+            BlinkFadeManager.Instance.WakeUpBlink(onOpenEyes);
             launched = true;
         }
         else
         {
-            BlinkFadeManager.Instance.FadeIn(1f, () =>
-            {
-                if (isTutorialPlayed == true)
-                {
-                    startCollider.SetActive(true);
-                    tipsRaycaster.RaycastEnabled = true;
-                    VRBaseRaycaster.Instance.raycastEnabled = true;
-                }
-                else
-                {
-                    tutorialStartCollider.SetActive(true);
-                }
-            });
+            BlinkFadeManager.Instance.FadeIn(1f, onOpenEyes);
         }
 
         //タイムゾーン別の環境セット

@@ -53,8 +53,8 @@ namespace Host
             B.Set(alerm, "environments", Envs());
 
             Transform timelines = B.Go("Timelines").transform;
-            B.Set(alerm, "timelines", Takes("AlermTimeline", timelines, 4, Kind.Emotion, Kind.Voice, Kind.HeadLook, Kind.Blink,
-                Kind.LargeMouth, Kind.SmileMouth, Kind.EyeClose, Kind.Motion, Kind.End));
+            B.Set(alerm, "timelines", Takes("AlermTimeline", timelines, 4, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.HeadLook,
+                Kind.Blink, Kind.SmileMouth, Kind.EyeClose, Kind.Motion, Kind.End));
             B.Set(alerm, "snoozeTimelines", Takes("SnoozeTimeline", timelines, 4, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.Motion));
             B.Set(alerm, "wakeupTimelines", Takes("WakeupTimeline", timelines, 2, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.SmileMouth));
             B.Set(alerm, "reactionTimelines", Takes("ReactionTimeline", timelines, 4, Kind.Reaction, Kind.Emotion, Kind.Voice));
@@ -128,8 +128,7 @@ namespace Host
             return t;
         }
 
-        // `count` actor timelines named name0.., each with clips of these kinds (voice, face, motion, end...),
-        // in this order.
+        // `count` actor timelines named name0.., each with clips of these kinds (voice, face, motion, end...).
         static PlayableDirector[] Takes(string name, Transform parent, int count, params Kind[] kinds)
         {
             var directors = new PlayableDirector[count];
@@ -237,8 +236,8 @@ namespace Host
             B.Set(title, "player", rig.Player);
             B.Set(title, "animator", actor.GetComponent<Animator>());
             TitlePlayableAsset logo = new TitlePlayableAsset { phase = TitlePlayableBehaviour.Phase.Logo };
-            B.Set(title, "elfTimeline", Take("ElfTimeline", null, 0, new[] { Kind.Emotion, Kind.Voice, Kind.HeadLook, Kind.Blink,
-                Kind.LargeMouth, Kind.SmileMouth, Kind.Motion }, (logo, 0, 1)));
+            B.Set(title, "elfTimeline", Take("ElfTimeline", null, 0, new[] { Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.HeadLook,
+                Kind.Blink, Kind.SmileMouth, Kind.Motion }, (logo, 0, 1)));
             Gaze("AlermIcon", null, Slot(), title, "OnTransition", "Alerm");
             Gaze("FiguresIcon", null, Slot(), title, "OnTransition", "Figures");
             Gaze("QuitIcon", null, Slot(), title, "OnApplicaitonQuit");
@@ -255,8 +254,8 @@ namespace Host
             B.Set(alerm, "actor", actor.transform);
             RoomParts(alerm, rig, "Replay", "ReturnTitle");
             Transform timelines = B.Go("Timelines").transform;
-            B.Set(alerm, "timelines", Takes("AlermTimeline", timelines, 4, Kind.Emotion, Kind.Voice, Kind.HeadLook, Kind.Blink,
-                Kind.LargeMouth, Kind.SmileMouth, Kind.EyeClose, Kind.Motion, Kind.End));
+            B.Set(alerm, "timelines", Takes("AlermTimeline", timelines, 4, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.HeadLook,
+                Kind.Blink, Kind.SmileMouth, Kind.EyeClose, Kind.Motion, Kind.End));
             B.Set(alerm, "snoozeTimelines", Takes("SnoozeTimeline", timelines, 1, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.Motion));
             B.Set(alerm, "wakeupTimelines", Takes("WakeupTimeline", timelines, 2, Kind.Emotion, Kind.Voice, Kind.LargeMouth, Kind.SmileMouth));
             B.Set(alerm, "wakeupPosition", Place("WakeupPosition", new Vector3(1.2f, 0, 2f), 200f));

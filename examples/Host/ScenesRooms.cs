@@ -419,8 +419,8 @@ namespace Host
             VoicePlayableAsset voice = new VoicePlayableAsset { behaviourType = Kind.Voice, voiceClip = Clip("voice_" + room.name.ToLower(), 2f) };
             FacialPlayableAsset Face(Kind kind) => new FacialPlayableAsset { behaviourType = kind, emotionType = FacialPlayableAsset.EmotionType.Smile1 };
             return Director("ActorTimeline", room,
-                (Face(Kind.Emotion), 0, 3), (voice, 0.5, 2), (Face(Kind.HeadLook), 1, 1), (Face(Kind.Blink), 2, 0.5),
-                (Face(Kind.LargeMouth), 0.5, 2), (Face(Kind.SmileMouth), 2.5, 0.5), (Face(Kind.EyeClose), 3, 0.5),
+                (Face(Kind.Emotion), 0, 3), (voice, 0.5, 2), (Face(Kind.LargeMouth), 0.5, 2), (Face(Kind.HeadLook), 1, 1),
+                (Face(Kind.Blink), 2, 0.5), (Face(Kind.SmileMouth), 2.5, 0.5), (Face(Kind.EyeClose), 3, 0.5),
                 (new MotionlPlayableAsset { behaviourType = Kind.Motion, motionType = MotionlPlayableAsset.MotionType.M2 }, 3.5, 1));
         }
 
