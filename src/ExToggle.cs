@@ -23,7 +23,7 @@ public class ExToggle : Toggle
         onValueChanged.AddListener(OnLabelUpdate);
     }
 
-    public void OnLabelUpdate (bool isState)
+    public void OnLabelUpdate (bool isEnabled)
     {
         if (!Application.isPlaying)
         {
@@ -40,7 +40,7 @@ public class ExToggle : Toggle
             fontLight = AssetBundleManager.GetAsset<Font>("common/fonts", "NotoSansCJKjp-Light");
         }
 
-        if (isState)
+        if (isEnabled)
         {
             logo.color = enableColor;
             label.color = enableColor;

@@ -106,10 +106,10 @@ public class FacialController : MonoBehaviour
     /// <summary>
     /// 口のモーション切り替え
     /// </summary>
-    /// <param name="useBigMouse"></param>
-    public void SetMouth(bool useBigMouse)
+    /// <param name="useBigMouth"></param>
+    public void SetMouth(bool useBigMouth)
     {
-        morph.useBigMouth = useBigMouse;
+        morph.useBigMouth = useBigMouth;
     }
 
     public void SetSmile (bool smile)

@@ -169,13 +169,13 @@ public class Figures : MonoBehaviour
     }
 
     #region Player
-    public void SetPlayerPosition(Transform p)
+    public void SetPlayerPosition(Transform lookPoint)
     {
         VRBaseRaycaster.Instance.enabled = false;
         BlinkFadeManager.Instance.FadeOut(0.1f, () =>
         {
-            cameraRig.position = p.position;
-            cameraRig.rotation = p.rotation;
+            cameraRig.position = lookPoint.position;
+            cameraRig.rotation = lookPoint.rotation;
             BlinkFadeManager.Instance.FadeIn(0.5f, null);
             VRBaseRaycaster.Instance.enabled = true;
         });

@@ -8,7 +8,7 @@ public class MenuCollectionAlermScenes : MenuCollection
     [SerializeField]
     Image[] collectionImages;
 
-    Image img;
+    Image thumbnailImage;
 
     // コレクションで選択したシーンの番号
     int selectSceneIndex = -1;
@@ -95,14 +95,14 @@ public class MenuCollectionAlermScenes : MenuCollection
     /// </summary>
     void SelectCircleUpdate()
     {
-        if (img == null)
+        if (thumbnailImage == null)
         {
-            img = gameObject.GetComponent<Image>();
+            thumbnailImage = gameObject.GetComponent<Image>();
         }
 
         Image collectionImg = collectionImages[GlobalConfig.Config.alermSceneIndex];
 
-        img.sprite = collectionImg.sprite;
+        thumbnailImage.sprite = collectionImg.sprite;
 
         selectCircle.transform.SetParent(collectionImg.transform);
     }

@@ -6,7 +6,7 @@ public class MenuCollectionAlermTimer : MenuCollection
     [SerializeField]
     Image[] collectionImages;
 
-    Image img;
+    Image thumbnailImage;
 
     // アラームの時間 t分 後にアラーム再生
     float timer;
@@ -87,9 +87,9 @@ public class MenuCollectionAlermTimer : MenuCollection
     /// </summary>
     void SelectCircleUpdate()
     {
-        if (img == null)
+        if (thumbnailImage == null)
         {
-            img = gameObject.GetComponent<Image>();
+            thumbnailImage = gameObject.GetComponent<Image>();
         }
 
         Image collectionImg = null;
@@ -119,7 +119,7 @@ public class MenuCollectionAlermTimer : MenuCollection
                 break;
         }
 
-        img.sprite = collectionImg.sprite;
+        thumbnailImage.sprite = collectionImg.sprite;
 
         selectCircle.transform.SetParent(collectionImg.transform);
     }

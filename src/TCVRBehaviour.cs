@@ -282,12 +282,12 @@ public class TCVRBehaviour : MonoBehaviour
 
                 if (touchHoldTime < flickSensitivity && headRotationEnabled)
                 {
-                    float f = touchStartPos_X - touch.position.x;
-                    if (f > Screen.width * MOVEMENT_VELOCITY)
+                    float flickDistance = touchStartPos_X - touch.position.x;
+                    if (flickDistance > Screen.width * MOVEMENT_VELOCITY)
                     {
                         HeadRotation(false);
                     }
-                    else if (f < Screen.width * -MOVEMENT_VELOCITY)
+                    else if (flickDistance < Screen.width * -MOVEMENT_VELOCITY)
                     {
                         HeadRotation(true);
                     }

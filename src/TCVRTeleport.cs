@@ -45,7 +45,7 @@ public class TCVRTeleport : MonoBehaviour
     private Vector3 destinationNormal;
     private bool isStandBy = false;
     private bool isActive = false;
-    private float fixedLoadTime = 0.0f;
+    private float loadTime = 0.0f;
 
     private void Start()
     {
@@ -88,13 +88,13 @@ public class TCVRTeleport : MonoBehaviour
 
         if (isStandBy)
         {
-            fixedLoadTime += Time.deltaTime * 2;
+            loadTime += Time.deltaTime * 2;
 
             Gradient g = new Gradient();
             g = lineRenderer.colorGradient;
             g.SetKeys(
                 new GradientColorKey[] { new GradientColorKey(g.colorKeys[0].color, 0.0f), new GradientColorKey(g.colorKeys[1].color, 1.0f) },
-                new GradientAlphaKey[] { new GradientAlphaKey(g.alphaKeys[0].alpha, 0.0f), new GradientAlphaKey(g.alphaKeys[1].alpha, fixedLoadTime) }
+                new GradientAlphaKey[] { new GradientAlphaKey(g.alphaKeys[0].alpha, 0.0f), new GradientAlphaKey(g.alphaKeys[1].alpha, loadTime) }
             );
             lineRenderer.colorGradient = g;
 
@@ -261,7 +261,7 @@ public class TCVRTeleport : MonoBehaviour
         VisibleLine(false);
         isStandBy = false;
         isActive = false;
-        fixedLoadTime = 0.0f;
+        loadTime = 0.0f;
     }
 
     /// <summary>

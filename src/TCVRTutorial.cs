@@ -70,7 +70,6 @@ public class TCVRTutorial : MonoBehaviour
     TCVRTutorialSoundManager sound;
 
     IEnumerator stepPhase;
-    static UnityAction cv;
 
     TutorialPhase currentPhase;
 
@@ -354,8 +353,8 @@ public class TCVRTutorial : MonoBehaviour
     {
         if (!isFollowing)
         {
-            float cmp = Quaternion.Angle(tcvr.playerCamera.transform.rotation, playerCanvas.rotation);
-            if (cmp > 25f || cmp < -25f)
+            float angle = Quaternion.Angle(tcvr.playerCamera.transform.rotation, playerCanvas.rotation);
+            if (angle > 25f || angle < -25f)
             {
                 StartCoroutine(UIFollowingCoroutine());
             }
@@ -492,13 +491,13 @@ public class TCVRTutorial : MonoBehaviour
     IEnumerator UIFollowingCoroutine()
     {
         isFollowing = true;
-        float cmp = 0f;
+        float progress = 0f;
         Quaternion headRot =  tcvr.playerCamera.transform.rotation;
         Quaternion uiRot = playerCanvas.rotation;
-        while (cmp <= 1f)
+        while (progress <= 1f)
         {
-            uiRot = Quaternion.Slerp(uiRot, headRot, cmp);
-            cmp += Time.deltaTime;
+            uiRot = Quaternion.Slerp(uiRot, headRot, progress);
+            progress += Time.deltaTime;
             playerCanvas.eulerAngles =
                 new Vector3(0f, uiRot.eulerAngles.y, 0f);
             yield return new WaitForFixedUpdate();

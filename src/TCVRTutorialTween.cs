@@ -55,14 +55,14 @@ public class TCVRTutorialTween : MonoBehaviour
     {
         Vector3 endScale;
         float endAlpha;
-        float alphaEase;
+        float alphaDuration;
         if (isShow)
         {
             tutorialGroup.transform.localScale = new Vector3(1f, 1f, 0.9f);
             tutorialGroup.transform.localEulerAngles = Vector3.zero;
             endScale = Vector3.one;
             endAlpha = 1;
-            alphaEase = 0.5f;
+            alphaDuration = 0.5f;
         }
         else
         {
@@ -70,7 +70,7 @@ public class TCVRTutorialTween : MonoBehaviour
             tutorialGroup.transform.localEulerAngles = Vector3.zero;
             endScale = new Vector3(1f, 1f, 0.9f);
             endAlpha = 0;
-            alphaEase = 0.5f;
+            alphaDuration = 0.5f;
         }
 
         tutorialGroup.transform
@@ -85,7 +85,7 @@ public class TCVRTutorialTween : MonoBehaviour
             () => tutorialGroup.alpha,
             alpha => tutorialGroup.alpha = alpha,
             endAlpha,
-            alphaEase);
+            alphaDuration);
     }
 
     /// <summary>
@@ -97,7 +97,7 @@ public class TCVRTutorialTween : MonoBehaviour
     {
         Vector3 endScale;
         float endAlpha;
-        float alphaEase;
+        float alphaDuration;
         if (isShow)
         {
             tutorialGroup.transform.localEulerAngles =
@@ -106,7 +106,7 @@ public class TCVRTutorialTween : MonoBehaviour
                 new Vector3(0.5f, 0.5f, 0.05f);
             endScale = new Vector3(0.6f, 0.6f, 0.05f);
             endAlpha = 1f;
-            alphaEase = 0.5f;
+            alphaDuration = 0.5f;
         }
         else
         {
@@ -116,7 +116,7 @@ public class TCVRTutorialTween : MonoBehaviour
                 new Vector3(0.6f, 0.6f, 0.05f);
             endScale = new Vector3(0.5f, 0.5f, 0.05f);
             endAlpha = 0f;
-            alphaEase = 0.25f;
+            alphaDuration = 0.25f;
         }
         tutorialGroup.transform
             .DOScale(endScale, 0.5f)
@@ -130,7 +130,7 @@ public class TCVRTutorialTween : MonoBehaviour
                    () => tutorialGroup.alpha,
                    alpha => tutorialGroup.alpha = alpha,
                    endAlpha,
-                   alphaEase);
+                   alphaDuration);
     }
 
     /// <summary>

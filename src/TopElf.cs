@@ -139,9 +139,9 @@ public class TopElf : MonoBehaviour
         timeZoneSelectImg.transform.position = timzeZoneContents.GetChild((int)GlobalConfig.Config.TimeZone).GetChild(0).position;
 
         //タイムゾーンオフセット
-        foreach (var obj in timeZoneObjects)
+        foreach (var zone in timeZoneObjects)
         {
-            obj.environment.room.SetActive(false);
+            zone.environment.room.SetActive(false);
         }
         timeObj = timeZoneObjects[(int)GlobalConfig.Config.TimeZone];
         timeObj.environment.room.SetActive(true);

@@ -85,29 +85,29 @@ public class UISpriteAnimation : MonoBehaviour
     private Sprite[] Sort(Sprite[] sprites)
     {
         // スプライトの名前リストを整列する
-        List<string> files = new List<string>();
+        List<string> spriteNames = new List<string>();
 
         foreach (Sprite s in sprites)
         {
-            files.Add(s.name);
+            spriteNames.Add(s.name);
         }
-        files.Sort();
+        spriteNames.Sort();
 
         // スプライトの名前リストを利用してスプライトの配列を整列する
-        List<Sprite> newyList = new List<Sprite>();
+        List<Sprite> sortedSprites = new List<Sprite>();
         for (int i = 0; i < sprites.Length; ++i)
         {
-            string fileName = files[i];
+            string spriteName = spriteNames[i];
 
             foreach (Sprite s in sprites)
             {
-                if (s.name == fileName)
+                if (s.name == spriteName)
                 {
-                    newyList.Add(s);
+                    sortedSprites.Add(s);
                 }
             }
         }
 
-        return newyList.ToArray();
+        return sortedSprites.ToArray();
     }
 }

@@ -113,21 +113,21 @@ public class UserConfig : ConfigManager
 
     void Initialize()
     {
-        string[] keyLabel = { "key_config_vrmode", "key_config_thumbcon", "key_config_graphics" };
+        string[] configKeys = { "key_config_vrmode", "key_config_thumbcon", "key_config_graphics" };
 
-        for (int i = 0; i < keyLabel.Length; i++)
+        for (int i = 0; i < configKeys.Length; i++)
         {
             Transform content = contentsMenuItems[i];
-            int key = PlayerPrefs.GetInt(keyLabel[i]);
+            int savedIndex = PlayerPrefs.GetInt(configKeys[i]);
 
-            Debug.Log(key);
+            Debug.Log(savedIndex);
 
             ExToggle[] toggles = content.GetComponentsInChildren<ExToggle>();
 
             //各種toggleを初期化
             for (int j = 0; j < toggles.Length; j++)
             {
-                toggles[j].isOn = key == j ? true : false;
+                toggles[j].isOn = savedIndex == j ? true : false;
             }
 
             //項目の表示を更新
@@ -149,13 +149,13 @@ public class UserConfig : ConfigManager
 
         foreach (Transform contentsButton in targetContents)
         {
-            ExToggle frame = contentsButton.GetComponent<ExToggle>();
+            ExToggle toggle = contentsButton.GetComponent<ExToggle>();
 
             //選択状態ならロゴとラベルを取得する
-            if (frame.isOn)
+            if (toggle.isOn)
             {
-                image = frame.logo.sprite;
-                label = frame.label.text;
+                image = toggle.logo.sprite;
+                label = toggle.label.text;
                 break;
             }
         }

@@ -52,26 +52,26 @@ public class VGElfFigures : MonoBehaviour
     /// <summary>
     /// プレイヤー位置設定.
     /// </summary>
-    public void SetPlayerPosition(Transform p)
+    public void SetPlayerPosition(Transform lookPoint)
     {
         BlinkFadeManager.Instance.FadeOut(.5f, () =>
         {
             // lerp
-            player.position = p.position;
-            player.rotation = p.rotation;
+            player.position = lookPoint.position;
+            player.rotation = lookPoint.rotation;
             BlinkFadeManager.Instance.FadeIn(.2f, null);
             for (var i = 0; i < lookPoints.Length; i++)
             {
-                if (lookPoints[i] != p)
+                if (lookPoints[i] != lookPoint)
                 {
                     lookPoints[i].gameObject.SetActive(true);
                 }
             }
 
-            p.gameObject.SetActive(false);
+            lookPoint.gameObject.SetActive(false);
 
         });
-        player.DOMove(Vector3.Lerp(player.position, p.position, 0.2f), 0.2f);
+        player.DOMove(Vector3.Lerp(player.position, lookPoint.position, 0.2f), 0.2f);
     }
 
     #region BUTTON_EVENTS

@@ -24,21 +24,21 @@ namespace GlobalConfig {
         /// </summary>
         public static TimeZoneList UpdateTimeZone()
         {
-            int time = DateTime.Now.Hour;
-            Debug.Log(time + " H");
-            if (time >= 5 && time < 9)
+            int hour = DateTime.Now.Hour;
+            Debug.Log(hour + " H");
+            if (hour >= 5 && hour < 9)
             {
                 timeZone = TimeZoneList.Morning;
             }
-            else if (time >= 9 && time < 16)
+            else if (hour >= 9 && hour < 16)
             {
                 timeZone = TimeZoneList.Afternoon;
             }
-            else if (time >= 16 && time < 19)
+            else if (hour >= 16 && hour < 19)
             {
                 timeZone = TimeZoneList.Evening;
             }
-            else if (time >= 19 || time < 5)
+            else if (hour >= 19 || hour < 5)
             {
                 timeZone = TimeZoneList.Night;
             }
