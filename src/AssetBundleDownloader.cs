@@ -141,7 +141,7 @@ public class AssetBundleDownloader : MonoBehaviour
             AlertManager.Instance.ShowConfirmationAlert(Util.GetByteFormat(totalBytes) + "のデータをダウンロードします。\nモバイル回線の場合は通信料にご注意ください。", "ダウンロード",
             (bool isPositive) =>
             {
-                appLogo.transform.DOLocalMoveY(135f, 0.5f).OnComplete(() => {
+                appLogo.DOLocalMoveY(135f, 0.5f).OnComplete(() => {
 
                     ulong downloadedBytes = 0;
                     ulong prevBytes = 0;
@@ -192,7 +192,7 @@ public class AssetBundleDownloader : MonoBehaviour
 
                             downloadedBytes += (bytes - prevBytes);
 
-                            float percent = (float) downloadedBytes / (float) totalBytes;
+                            float percent = (float) downloadedBytes / totalBytes;
 
                             progressBar.fillAmount = percent;
                             int per = (int) (percent * 100);

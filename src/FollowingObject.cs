@@ -28,6 +28,6 @@ public class FollowingObject : MonoBehaviour
         velocity += (targetObject.position - followerObject.position) * speed;
         velocity *= attenuation;
 
-        followerObject.transform.position += (velocity *= Time.deltaTime);
+        followerObject.position += (velocity *= Time.deltaTime);
     }
 }

@@ -26,7 +26,7 @@ public class PositionTracker : MonoBehaviour
         if (vrCamera != null)
         {
             Matrix4x4 cameraPose = m_session.GetCameraPose();
-            vrCamera.transform.localPosition = UnityARMatrixOps.GetPosition(cameraPose);
+            vrCamera.localPosition = UnityARMatrixOps.GetPosition(cameraPose);
         }
     }
 }

@@ -90,8 +90,7 @@ public class TCVRTeleport : MonoBehaviour
         {
             loadTime += Time.deltaTime * 2;
 
-            Gradient g = new Gradient();
-            g = lineRenderer.colorGradient;
+            Gradient g = lineRenderer.colorGradient;
             g.SetKeys(
                 new GradientColorKey[] { new GradientColorKey(g.colorKeys[0].color, 0.0f), new GradientColorKey(g.colorKeys[1].color, 1.0f) },
                 new GradientAlphaKey[] { new GradientAlphaKey(g.alphaKeys[0].alpha, 0.0f), new GradientAlphaKey(g.alphaKeys[1].alpha, loadTime) }
@@ -109,8 +108,7 @@ public class TCVRTeleport : MonoBehaviour
     {
         if (!isStandBy)
         {
-            Gradient g = new Gradient();
-            g = lineRenderer.colorGradient;
+            Gradient g = lineRenderer.colorGradient;
             g.SetKeys(
                 new GradientColorKey[] { new GradientColorKey(g.colorKeys[0].color, 0.0f), new GradientColorKey(g.colorKeys[1].color, 1.0f) },
                 new GradientAlphaKey[] { new GradientAlphaKey(g.alphaKeys[0].alpha, 0.0f), new GradientAlphaKey(g.alphaKeys[1].alpha, 0.1f) }

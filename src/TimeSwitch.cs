@@ -34,7 +34,7 @@ public class TimeSwitch : MonoBehaviour
 
         for (int i = 0; i < envs.Length; i++)
         {
-            bool sw = (index == i) ? true : false;
+            bool sw = index == i;
             envs[i].SetActive(sw);
         }
     }
@@ -45,7 +45,7 @@ public class TimeSwitch : MonoBehaviour
 
         for (int i = 0; i < pose.Length; i++)
         {
-            bool sw = (poseIndex == i) ? true : false;
+            bool sw = poseIndex == i;
             pose[i].SetActive(sw);
         }
     }

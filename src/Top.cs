@@ -163,7 +163,7 @@ public class Top : MonoBehaviour
 
         if (!isTutorialPlayed)
         {
-            isTutorialPlayed = (PlayerPrefs.GetInt("k_tutorial", 0) == 1) ? true : false;
+            isTutorialPlayed = PlayerPrefs.GetInt("k_tutorial", 0) == 1;
             tutorialRaycaster.RaycastEnabled = true;
         }
 

@@ -127,7 +127,7 @@ public class UserConfig : ConfigManager
             //各種toggleを初期化
             for (int j = 0; j < toggles.Length; j++)
             {
-                toggles[j].isOn = savedIndex == j ? true : false;
+                toggles[j].isOn = savedIndex == j;
             }
 
             //項目の表示を更新

@@ -49,12 +49,12 @@ public class Util : MonoBehaviour
 
     public static bool Btw(float val, float lower, float upper, bool isNot = false)
     {
-        return !isNot ? val > lower && val < upper : val < lower || val > upper || (val < lower || val > upper);
+        return !isNot ? val > lower && val < upper : val < lower || val > upper;
     }
 
     public static bool Btw(int val, int lower, int upper, bool isNot = false)
     {
-        return !isNot ? val > lower && val < upper : val < lower || val > upper || (val < lower || val > upper);
+        return !isNot ? val > lower && val < upper : val < lower || val > upper;
     }
 
     public static bool Btw(double val, double lower, double upper, bool isNot = false)

@@ -93,10 +93,10 @@ public class VGElfAlerm : MonoBehaviour
     /// </summary>
     public void ReturnTitle()
     {
-        ScreenFadeManager.Instance.FadeOut(0.5f, Color.white, new ScreenFadeManager.OnComplete(() =>
+        ScreenFadeManager.Instance.FadeOut(0.5f, Color.white, () =>
         {
             SceneManager.LoadScene("Title (Elf)");
-        }));
+        });
     }
 
     /// <summary>
