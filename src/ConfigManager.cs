@@ -40,13 +40,13 @@ public class ConfigManager : MonoBehaviour
 
         switch (configIndex)
         {
-            case 0:
+            case (int)GlobalConfig.Config.Section.VRMode:
                 vrModeParam = tc.CurrentIndex;
                 break;
-            case 1:
+            case (int)GlobalConfig.Config.Section.ThumbCon:
                 thumbConParam = tc.CurrentIndex;
                 break;
-            case 2:
+            case (int)GlobalConfig.Config.Section.Graphics:
                 graphicsParam = tc.CurrentIndex;
                 break;
         }

@@ -169,7 +169,7 @@ public class UserConfig : ConfigManager
     {
         base.OnSaveConfig();
 
-        if (configIndex == 1)
+        if (configIndex == (int)GlobalConfig.Config.Section.ThumbCon)
         {
             CheckThumConTutorial();
         }
